@@ -1,0 +1,9 @@
+namespace Bramevex.Core
+{
+    /// <summary>
+    /// Bet record passed to the bet views; it has no fields, so they keep only the reference.
+    /// </summary>
+    public class PSPari
+    {
+    }
+}

@@ -1,0 +1,28 @@
+using Bramevex.Core;
+using Bramevex.Management.Game;
+using System;
+
+namespace Bramevex.UI
+{
+    public class UIRoomDefi : Room
+    {
+        public UIRoomDefi() { }
+        
+        /// <summary>
+        /// Shows the challenge details and makes this challenge the current lobby.
+        /// </summary>
+        public override void OnView()
+        {
+            // FindObjectOfType scans the loaded scene on each view; it needs a ChallengeManager to
+            // be present.
+            UnityEngine.Object.FindObjectOfType<ChallengeManager>().showChallengeInfo(defi);
+            DataStore.Lobby = defi;
+        }
+
+        public void Init(DefiInfo defi)
+        {
+            this.defi = defi;
+            LOadInterface(defi.pseudo1, defi.misemax.ToString(), this.getGameNameById(defi.idjeu), defi.id);
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using Bramevex.Core;
+using Bramevex.Enums;
+using Bramevex.Management.Game;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Bramevex.UI
+{
+    [RequireComponent(typeof(Button))]
+    public class UISoundButton : MonoBehaviour
+    {
+        public SoundManager.Sound sound;
+        private Button button;
+
+        public int _index;
+
+        /// <summary>
+        /// Binds the sound to PointerDown, so it plays on press rather than on release.
+        /// </summary>
+        void Start()
+        {
+            this.button = base.GetComponent<Button>();
+            EventTrigger m_trigger = base.GetComponent<EventTrigger>();
+            // Only a newly added EventTrigger gets the sound entry; if one already exists on the
+            // object, no entry is added here.
+            if (m_trigger == null)
+            {
+                m_trigger = this.button.gameObject.AddComponent<EventTrigger>();
+                EventTrigger.Entry entry = new EventTrigger.Entry();
+                entry.eventID = EventTriggerType.PointerDown;
+                entry.callback.AddListener((BaseEventData e) => { OnClick(); });
+                m_trigger.triggers.Add(entry);
+            }
+        }
+
+        void OnClick()
+        {
+            SoundManager.playSound(this.sound.clip, false);
+        }
+    }
+}
