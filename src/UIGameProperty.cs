@@ -1,4 +1,3 @@
-using Bramevex.Games.Scraps;
 using Bramevex.Management.Game;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using Bramevex.Management.Game;
 using Bramevex.Management.Net;
 using Bramevex.Util;
-using newpixel.PostProcessing;
 using Bramevex.UI;
 using Bramevex.Core;
 

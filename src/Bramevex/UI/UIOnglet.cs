@@ -1,5 +1,3 @@
-using Bramevex.Games;
-using Bramevex.Games.Scraps;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,6 +17,11 @@ namespace Bramevex.UI
         [System.Serializable]
         public class Onglet
         {
+            /// <summary>
+            /// Tab indexes of the room lists (UIOngletServer): 0 is the public rooms.
+            /// </summary>
+            public const int ENCOURS = 0, COURS = 1, ATTENTE = 2, ENPARI = 3;
+
             /// <summary>
             /// Key used by the indexer and by targetSubTab.
             /// </summary>

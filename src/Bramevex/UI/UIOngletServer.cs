@@ -1,7 +1,6 @@
 using Bramevex.Core;
 using Bramevex.Management.Game;
 using Bramevex.Management.Net.Dispatcher;
-using Bramevex.UI.Limiter;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Bramevex.Management.Game;
+using Bramevex.Management.Net;
 
 namespace Bramevex.Util
 {
@@ -119,6 +120,16 @@ namespace Bramevex.Util
             {
                 list.Last().Append(message);
             }
+        }
+
+        public static string getValueMessage(this WSMessage[] array, string key)
+        {
+            return KUtils.getValueMessage(array, key);
+        }
+
+        public static Sprite GetTextureFromFile(this string fileName)
+        {
+            return KUtils.GetTextureFromFile(fileName);
         }
 
         public static T Last<T>(this List<T> list)

@@ -6,7 +6,7 @@ namespace Bramevex.Util
 {
     public static class JsonHelper
     {
-        public static T[] ToArray<T>(string json, bool debug = false)
+        public static T[] ToArray<T>(this string json, bool debug = false)
         {
             if (debug)
             {
@@ -49,7 +49,7 @@ namespace Bramevex.Util
             return wrapper.Items;
         }
 
-        public static List<T> FromJsonArrayList<T>(string json)
+        public static List<T> FromJsonArrayList<T>(this string json)
         {
             return ToArray<T>(json).ToList();
         }

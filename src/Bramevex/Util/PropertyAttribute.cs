@@ -22,11 +22,11 @@ namespace Bramevex.Util
             this.Shown = Shown;
         }
 
-        public PropertyAttribute(String Label, PropertyType Type, bool Shown, PropertyMap Map, InputField.ContentType ContentType, params object[] Value)
+        public PropertyAttribute(String Label, PropertyType Type, bool Shown, PropertyMap Map, InputField.ContentType ContentType, params object[] data)
         {
             this.Label = Label;
             this.Type = Type;
-            this.Values = Value;
+            this.Values = data;
             this.Map = Map;
             this.ContentType = ContentType;
             this.Shown = Shown;

@@ -54,6 +54,14 @@ namespace Bramevex.Management.Game
             else return Enums.GameType.FARITANY;
 
         }
+
+        /// <summary>
+        /// The side of a square grid: "20x20" gives 20.
+        /// </summary>
+        public static int getGridSize(string surface)
+        {
+            return int.Parse(surface.Split('x')[0]);
+        }
     }
 
 }

@@ -1,6 +1,5 @@
 using Bramevex.Core;
 using Bramevex.Management.Net;
-using Bramevex.Management.Scene;
 using Bramevex.UI;
 using Bramevex.Util;
 using System.Collections;
@@ -259,8 +258,7 @@ namespace Bramevex.Management.Game
             // The pseudo is URL-escaped so spaces or '&' in it cannot break the query string.
             WebUtil w = new WebUtil(this, "/GetListeJoueur?pseudo=" + System.Uri.EscapeDataString(pseudo), true);
             yield return w.coroutine;
-            // This clears friendsContainer, not the playersContainer that is filled below.
-            friendsContainer.ClearChilds();
+            playersContainer.ClearChilds();
             try
             {
                 DataStore.Players = JsonHelper.ToArray<Joueur>(w.result.ToString());

@@ -77,6 +77,11 @@ namespace Bramevex.Management.Game
             {
                 PlayerPrefs.SetString(REMEMBER_ME_LOGIN, loginEmail.text);
                 PlayerPrefs.SetString(REMEMBER_ME_MDP, loginMdp.text);
+                // The saved accounts: "mail;" once in "players", the password under the mail.
+                string players = PlayerPrefs.GetString("players");
+                if (!(";" + players).Contains(";" + loginEmail.text + ";"))
+                    PlayerPrefs.SetString("players", players + loginEmail.text + ";");
+                PlayerPrefs.SetString(loginEmail.text, loginMdp.text);
             }
             else
             {

@@ -169,10 +169,11 @@ namespace Bramevex.Management.Game
                 Net.Dispatcher.Dispatcher.Instance.DispatchData("server.backtomain");
             }
 
-            // Both listeners are removed again in OnDestroy; keeping those pairs in step prevents
+            // The listeners are removed again in OnDestroy; keeping those pairs in step prevents
             // a destroyed menu from receiving callbacks.
             WSManager.Instance.AddListener(ServerResponseType.SERVER_RESPONSE, OnServerResponse);
             WSManager.Instance.AddListener(ServerResponseType.SERVER_ROOM_ACTIONS, OnServerRoomActions);
+            WSManager.Instance.AddListener(ServerResponseType.SERVER_RESPONSE_SPECTATOR, OnServerResponseSpectator);
 
             toStart();
             settingManager.OnEnable();
@@ -201,6 +202,7 @@ namespace Bramevex.Management.Game
         {
             WSManager.Instance.RemoveListener(ServerResponseType.SERVER_RESPONSE, OnServerResponse);
             WSManager.Instance.RemoveListener(ServerResponseType.SERVER_ROOM_ACTIONS, OnServerRoomActions);
+            WSManager.Instance.RemoveListener(ServerResponseType.SERVER_RESPONSE_SPECTATOR, OnServerResponseSpectator);
         }
 
 
@@ -214,9 +216,8 @@ namespace Bramevex.Management.Game
             {
                 case "defi":
 
-                    // The counter is reset right before it is tested, so the challenge badge is
-                    // always hidden here.
-                    nbDefi = 0;
+                    // Each challenge received counts one more on the badge.
+                    nbDefi++;
 
                     if (nbDefi != 0)
                     {
@@ -967,7 +968,7 @@ namespace Bramevex.Management.Game
                 state = DataStore.isGuestJoin == true ? LobbyState.HOST_CAN_START_GAME : LobbyState.HOST_WAITING_SOMEONE;
             }else
             {
-                state = DataStore.isGuestJoin == true ? LobbyState.WAIT_FOR_START_GAME : LobbyState.GUEST_VISITING;
+                state = DataStore.isGuestJoin == true ? LobbyState.GUEST_WAITING_START_GAME : LobbyState.GUEST_VISITING;
             }
 
             windowLobby.RefreshPanel(state);
@@ -1001,6 +1002,21 @@ namespace Bramevex.Management.Game
             panelCreateJDP.SetActive(true);
             modif.gameObject.SetActive(false);
             btn_create_game.gameObject.SetActive(true);
+
+            // One reusable row per property of the selected game's setup that has a Property
+            // attribute; the rows left over are hidden.
+            Interface.IGameConf conf = CreateGameManager.GAME_TYPE == GameType.JEU_DE_POINT ? new GameJDP() : (Interface.IGameConf)new GameFaritany();
+            XDictionary<string, object> d3 = conf.GetD3();
+            UIProperty[] rows = panelCreateJDP.GetComponentsInChildren<UIProperty>(true);
+            int n = 0;
+            foreach (string key in d3._Keys)
+            {
+                var attribute = (Util.PropertyAttribute)System.Attribute.GetCustomAttribute(conf.GetType().GetProperty(key), typeof(Util.PropertyAttribute));
+                if (attribute != null)
+                    rows[n++].Initialize(key, attribute, d3[key]);
+            }
+            while (n < rows.Length)
+                rows[n++].UnSelect();
         }
 
 

@@ -9,7 +9,6 @@ namespace Bramevex.Management.Game
 	using UnityEngine.UI;
 	using System.Collections.Generic;
 	using System;
-	using Bramevex.UI.Profile;
 	using UnityEngine.EventSystems;
 	
 	/// <summary>

@@ -1,0 +1,10 @@
+using System;
+
+namespace Bramevex.Core
+{
+    [Serializable]
+    public class Monnaie
+    {
+        public string id;
+    }
+}
