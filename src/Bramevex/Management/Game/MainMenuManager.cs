@@ -410,8 +410,9 @@ namespace Bramevex.Management.Game
                     Debug.LogWarning("LOGGED_IN END");
                     break;
                 case "roompublic":
-                    // The reply is a full list, so the empty message is hidden first and shown
-                    // again only for a zero count.
+                    // The reply is a full list, so the rows already shown are cleared and the empty
+                    // message is hidden first and shown again only for a zero count.
+                    serversContainer.ClearChilds();
                     emptyServerMessage.SetActive(false);
                     try
                     {
