@@ -2,7 +2,6 @@ using Bramevex.Core;
 using Bramevex.Enums;
 using Bramevex.Management.Net;
 using Bramevex.Management.Net.Dispatcher;
-using Bramevex.Management.Scene;
 using Bramevex.Util;
 using System.Collections;
 using System.Collections.Generic;
@@ -224,7 +223,7 @@ namespace Bramevex.Management.Game
                 endGameTime--;
                 yield return new WaitForSeconds(1);
             }
-            LoadScene("MainMenu");
+            BackToMainMenu();
         }
         bool end = false;
         public void SwitchTimerToEndGame()
@@ -234,6 +233,7 @@ namespace Bramevex.Management.Game
             timeOut = 0;
             // The loop stops because of the end flag read inside SocketTimeOut.
             StopCoroutine(SocketTimeOut());
+            StartCoroutine(EndGameTimer());
         }
 
         public static GameType getGameTypeByID(string game)

@@ -134,7 +134,7 @@ namespace Bramevex.Management.Game
                     }
                     break;
                 case "GET_OUT":
-                    LoadScene("MainMenu");
+                    BackToMainMenu();
                     break;
             }
         }
