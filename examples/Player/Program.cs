@@ -182,10 +182,7 @@ namespace Player
 
         public static void Click(GameObject go)
         {
-            var button = go.GetComponent<Button>();
-            var toggle = go.GetComponent<Toggle>();
-            if (button) { button.onClick.Invoke(); return; }
-            if (toggle) { toggle.isOn = !toggle.isOn; return; }
+            // A tap: Button and Toggle answer the pointer click themselves, EventTrigger entries too.
             var e = new PointerEventData(null);
             foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
             foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
@@ -261,6 +258,8 @@ namespace Player
                 line.GetPositions(pts);
                 parts.Add("Line " + go.name + " " + string.Join(" ", pts.Select(V)) + " " + Hex(line.startColor) + ">" + Hex(line.endColor));
             }
+            var camera = go.GetComponent<Camera>();
+            if (camera) parts.Add("Camera " + go.name + " " + V(go.transform.position) + " size " + F(camera.orthographicSize));
             var juiced = go.GetComponent<JuicedText>();
             if (juiced) parts.Add("progress " + F(juiced.Progress));
             var graphic = go.GetComponent<Graphic>();
