@@ -74,6 +74,9 @@ namespace Player
             }) { IsBackground = true };
             reader.Start();
 
+            // The first scene loads at the end of frame 1 and starts in frame 2: no tap comes before.
+            Frame(0.02f);
+            Frame(0.02f);
             var clock = Stopwatch.StartNew();
             double last = 0, waitUntil = 0;
             while (!Host.QuitRequested)
