@@ -108,7 +108,7 @@ namespace Bramevex.Util
 
         public static void SetText(this Button button, string text)
         {
-            button.GetComponentInChildren<Text>().text = text;
+            button.GetComponentInChildren<Text>(true).text = text;
         }
 
         // ======================================= 커스텀 메서드 ========================================  
