@@ -84,6 +84,7 @@ namespace Bramevex.UI
                     if (noSubTab.panel)
                         noSubTab.panel.SetActive(true);
 
+                    parent.lastTarget = this;
                     parent.linear = false;
                 }
                 else
