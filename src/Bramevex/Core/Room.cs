@@ -38,9 +38,9 @@ namespace Bramevex.Core
         public void LoadViewPari(VuePari pari)
         {
             this.pari = pari;
-            // Shows player one, the win amount from both stakes and Conf.IAPP, the game name, and
-            // the bet id in the time field.
-            LOadInterface(pari.pseudoj1, CalculUtil.getWinAmount(pari.mise1, pari.mise2, Conf.IAPP).ToString() , getGameNameById(pari.idjeu), pari.id);
+            // Shows player one, the win amount from both stakes and the bets' commission, the game
+            // name, and the bet id in the time field.
+            LOadInterface(pari.pseudoj1, CalculUtil.getWinAmount(pari.mise1, pari.mise2, Conf.IAPPpari).ToString() , getGameNameById(pari.idjeu), pari.id);
         }
 
         internal void LOadInterface(string joueur, string misee, string game , string temps)

@@ -252,12 +252,12 @@ namespace Bramevex.Management.Game
                     break;
 
                 case "IAPP":
-                    // Only the first entry's value is used as the commission. The parse uses the
-                    // current culture and throws on text it cannot read.
+                    // Only the first entry's value is used as the commission, of matches and of
+                    // bets. The parse uses the current culture and throws on text it cannot read.
                     var dd = JsonHelper.ToArray<WSMessage>((string)data.message);
                     if (dd.Length > 0)
                     {
-                        Conf.commission = double.Parse(dd[0].value);
+                        Conf.commission = Conf.IAPPpari = double.Parse(dd[0].value);
                     }
                     break;
                 case "attemptReady":
@@ -394,6 +394,9 @@ namespace Bramevex.Management.Game
 
                     // Both roles end here on the room list, whatever the previous view was.
                     windowLobby.RefreshPanel(LobbyState.GUEST_VISITING);
+                    // The guest has left: its lobby buttons go and the room chat is cleared.
+                    if (!DataStore.isHost)
+                        windowLobby.ActivateToLobbyButton(false);
                     BackSpecific();
                     break;
 
