@@ -12,6 +12,7 @@ using Bramevex.Management.Net;
 using Bramevex.Management.Net.Dispatcher;
 using Bramevex.UI;
 using Bramevex.UI.Window;
+using Bramevex.Util;
 using BrunoMikoski.TextJuicer;
 using OptimizedScrollRect;
 using UnityEngine;
@@ -31,7 +32,7 @@ namespace Player
 
         public static void Build()
         {
-            if (!WSManager.Instance) new GameObject("WSManager").AddComponent<WSManager>();
+            if (!WSManager.Instance) new GameObject("WSManager", typeof(DoNotDestroy)).AddComponent<WSManager>();
             // Prefabs are active objects under an inactive holder: their copies come out active.
             Transform prefabs = Ui.Panel(null, "Prefabs", false).transform;
             GameObject root = Ui.Panel(null, "Canvas", false);
@@ -56,6 +57,7 @@ namespace Player
             var challenge = Add<ChallengeManager>(c, "Challenge");
             var notif = Add<LobbyNotificationManager>(c, "Notifications");
             Add<BackgroundNotificationManager>(c, "BackgroundNotifications");
+            Add<ClearScene>(c, "ClearScene");
 
             // Message box prefab held by the Repository.
             var box = Add<UIMessageBox>(prefabs, "MessageBox");
@@ -64,6 +66,9 @@ namespace Player
             box.message = Ui.Label(frame, "msgText");
             box.yes = Ui.Button(frame, "msgYes", "OK");
             box.no = Ui.Button(frame, "msgNo", "Annuler");
+            var blur = box.gameObject.AddComponent<UIBlur>();
+            blur.useEffect = true;
+            blur.material = new Material();
             scriptable.UI_Data = ScriptableObject.CreateInstance<Repository>();
             scriptable.UI_Data.messageBox = box;
 
@@ -198,13 +203,17 @@ namespace Player
             window.buttonToLobby = Ui.Button(footer, "btnToLobby", "Retourner au lobby", menu.toLobby);
             window.buttonTchatLobby = Ui.Button(footer, "btnLobbyChat", "Chat du lobby", () =>
             {
-                chat.State = ChatState.ROOM;
+                // Opening the panel selects tab 0 (UIOngletChat.OnEnable): pick the room tab after.
                 chat.panelChat.SetActive(true);
+                chat.panelChat.GetComponentInChildren<UIOngletChat>().Execute(2);
+                chat.State = ChatState.ROOM;
                 chat.RefreshChat();
             });
 
             // Overlays last, so they lie on top.
             menu.panelInProgress = Ui.Panel(c, "inProgress", false);
+            menu.panelInProgress.AddComponent<Image>().color = new Color(0, 0, 0);
+            menu.panelInProgress.AddComponent<UIAlpha>().targetAlpha = 180;
             Ui.Label(menu.panelInProgress.transform, "inProgressText", "Veuillez patienter...");
             var loading = Add<LoadingAsync>(c, "loading");
             loading.gameObject.SetActive(false);
@@ -213,6 +222,9 @@ namespace Player
             loading.progress = Ui.Image(loading.transform, "progress", Yes);
             loading.progress.fillAmount = 0;
             loading.jtext = Ui.Label(loading.transform, "loadingText", "Chargement").gameObject.AddComponent<JuicedText>();
+            var icon = Ui.Image(loading.transform, "icon", Color.white).gameObject;
+            icon.AddComponent<Rotate>();
+            icon.AddComponent<UIAnimateSprite>().sprites = Enumerable.Range(0, 4).Select(k => Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), Vector2.zero)).ToArray();
 
             menu.loginManager = login;
             root.SetActive(true);
@@ -293,6 +305,7 @@ namespace Player
             go.AddComponent<Image>();
             go.AddComponent<Button>();
             var r = go.AddComponent<T>();
+            r.defi = new DefiInfo(); // a serialized field: never null in a Unity prefab
             r.player = Ui.Label(go.transform, "player");
             r.mise = Ui.Label(go.transform, "mise");
             r.gameType = Ui.Label(go.transform, "gameType");

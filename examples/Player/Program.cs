@@ -159,7 +159,7 @@ namespace Player
         public static GameObject Find(string path)
         {
             int n = 1, hash = path.LastIndexOf('#');
-            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out int k)) { n = k; path = path.Substring(0, hash); }
             string[] names = path.Split('/');
             var found = new List<GameObject>();
             foreach (var root in Host.Roots.ToList()) Find(root.transform, names, found, n);

@@ -25,6 +25,11 @@ namespace Player
             var sport = Ui.Add<SportManager>(Ui.Panel(c, "SportManager"));
             var ui = Ui.Add<UISportManager>(Ui.Panel(c, "UISportManager"));
             Ui.Button(c, "btnBack", "Retour", sport.ToMainMenu);
+            var title = Ui.Label(c, "title", "Paris sportifs");
+            var gradient = title.gameObject.AddComponent<UITextGradient>();
+            gradient.m_angle = 90;
+            gradient.m_color1 = On;
+            title.gameObject.AddComponent<SetDirty>().m_graphic = title;
 
             // The main tabs only switch the sub tab "SUB_" + name, whose buttons stay hidden
             // (UIOnglet reads their colours at Start).
