@@ -100,7 +100,8 @@ namespace Bramevex.Tests
             DataStore.isHost = DataStore.isGuestJoin = DataStore.isSpectator = false;
             DataStore.lastState = DataStore.GameState.MENU;
             Conf.cookie = null;
-            Conf.commission = 0;
+            Conf.commission = Conf.IAPPpari = 0;
+            Bramevex.Management.Game.MainMenuManager.nbDefi = 0;
             Player.Program.Configure(url, Data);
             if (scene == null)
                 return;
