@@ -40,8 +40,9 @@ namespace Player
             cameraObject.AddComponent<BoardCamera>().maxSize = n + 2;
 
             // The message box prefab lives in the repository, as in the menu.
-            var repository = ScriptableObject.CreateInstance<Repository>();
-            repository.messageBox = MessageBox();
+            var repository = Ui.Repository(Ui.Panel(null, "Prefabs", false).transform);
+            Sound(repository.messageBox.yes);
+            Sound(repository.messageBox.no);
             new GameObject("Scriptable").AddComponent<Scriptable>().UI_Data = repository;
 
             var canvas = Ui.Panel(null, "Canvas");
@@ -107,18 +108,6 @@ namespace Player
             Ui.Label(ui.panelSpectatorBet.transform, "Label", "Le match va commencer");
             ui.panelLostConnection = Ui.Panel(c, "PanelLostConnection", false);
             Ui.Label(ui.panelLostConnection.transform, "Label", "Connexion perdue, reconnexion en cours...");
-        }
-
-        /// <summary>The message box prefab (as the menu's): an active box under an inactive holder.</summary>
-        static UIMessageBox MessageBox()
-        {
-            var box = Ui.Panel(Ui.Panel(null, "Prefabs", false).transform, "MessageBox").AddComponent<UIMessageBox>();
-            Transform frame = Ui.Panel(box.transform, "frame").AddComponent<UIScale>().transform;
-            box.header = Ui.Label(frame, "msgTitle");
-            box.message = Ui.Label(frame, "msgText");
-            box.yes = Sound(Ui.Button(frame, "msgYes", "OK"));
-            box.no = Sound(Ui.Button(frame, "msgNo", "Annuler"));
-            return box;
         }
 
         /// <summary>An inactive board prefab with a SpriteRenderer of the given colour (none when null).</summary>

@@ -60,17 +60,7 @@ namespace Player
             Add<ClearScene>(c, "ClearScene");
 
             // Message box prefab held by the Repository.
-            var box = Add<UIMessageBox>(prefabs, "MessageBox");
-            Transform frame = Add<UIScale>(box.transform, "frame").transform;
-            box.header = Ui.Label(frame, "msgTitle");
-            box.message = Ui.Label(frame, "msgText");
-            box.yes = Ui.Button(frame, "msgYes", "OK");
-            box.no = Ui.Button(frame, "msgNo", "Annuler");
-            var blur = box.gameObject.AddComponent<UIBlur>();
-            blur.useEffect = true;
-            blur.material = new Material();
-            scriptable.UI_Data = ScriptableObject.CreateInstance<Repository>();
-            scriptable.UI_Data.messageBox = box;
+            scriptable.UI_Data = Ui.Repository(prefabs);
 
             // Header with the grouped buttons.
             Transform header = Ui.Panel(c, "header").transform;

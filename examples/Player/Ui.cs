@@ -79,5 +79,22 @@ namespace Player
         {
             return go.AddComponent<T>();
         }
+
+        /// <summary>The Repository asset holding the message-box prefab (under the inactive prefabs holder).</summary>
+        public static Bramevex.Repository Repository(Transform prefabs)
+        {
+            var box = Panel(prefabs, "MessageBox").AddComponent<Bramevex.UI.UIMessageBox>();
+            Transform frame = Panel(box.transform, "frame").AddComponent<UIScale>().transform;
+            box.header = Label(frame, "msgTitle");
+            box.message = Label(frame, "msgText");
+            box.yes = Button(frame, "msgYes", "OK");
+            box.no = Button(frame, "msgNo", "Annuler");
+            var blur = box.gameObject.AddComponent<Bramevex.UI.UIBlur>();
+            blur.useEffect = true;
+            blur.material = new Material();
+            var repository = ScriptableObject.CreateInstance<Bramevex.Repository>();
+            repository.messageBox = box;
+            return repository;
+        }
     }
 }

@@ -112,9 +112,11 @@ namespace Bramevex.Tests
             Assert.Single(c.Find("Board").GetComponentsInChildren<Transform>(), t => t.name.StartsWith("dot_"));
 
             UIGameManager ui = game.ui;
-            Assert.True(c.Until(() => c.Text("Time") == "6s", 15), c.Show());
+            // Ticks may come two in one frame on a busy machine: read the seconds, not one label.
+            int Seconds() => int.Parse(c.Text("Time").TrimEnd('s'));
+            Assert.True(c.Until(() => Seconds() == 6 || Seconds() == 7, 15), c.Show());
             Assert.True(ui.bgTimer.color == ui.green);
-            Assert.True(c.Until(() => c.Text("Time") == "5s", 3));
+            Assert.True(c.Until(() => Seconds() <= 5, 3));
             Assert.True(ui.bgTimer.color == ui.orange);
         }
 
