@@ -52,7 +52,6 @@ namespace Player
             var login = Add<LoginManager>(c, "Login");
             var friends = Add<FriendsManager>(c, "Friends");
             var pari = Add<PariManager>(c, "Pari");
-            var iap = Add<IAPManager>(c, "IAP");
             var jeton = Add<JetonManager>(c, "Jeton");
             var challenge = Add<ChallengeManager>(c, "Challenge");
             var notif = Add<LobbyNotificationManager>(c, "Notifications");
@@ -165,7 +164,7 @@ namespace Player
 
             BuildFriends(c, prefabs, menu, friends);
             BuildParis(c, prefabs, menu, pari);
-            BuildJeton(c, prefabs, menu, jeton, iap);
+            BuildJeton(c, prefabs, menu, jeton);
             BuildChat(c, prefabs, chat);
             BuildChallenge(c, challenge);
 
@@ -427,10 +426,12 @@ namespace Player
             Ui.Button(info, "btnCloseBet", "Fermer", () => info.gameObject.SetActive(false));
         }
 
-        static void BuildJeton(Transform c, Transform prefabs, MainMenuManager menu, JetonManager j, IAPManager iap)
+        static void BuildJeton(Transform c, Transform prefabs, MainMenuManager menu, JetonManager j)
         {
             Transform t = Ui.Panel(c, "panelJeton", false).transform;
             menu.panelJeton = t.gameObject;
+            // The token panel's widgets: it starts (reads the price) when the panel first opens.
+            var iap = t.gameObject.AddComponent<IAPManager>();
             Ui.Button(t, "btnHistory", "Historique", j.toHistorique);
             Ui.Button(t, "btnShop", "Boutique en ligne", menu.toJeton);
             Ui.Button(t, "btnCloseJeton", "Fermer", () => t.gameObject.SetActive(false));

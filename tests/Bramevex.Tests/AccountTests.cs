@@ -75,6 +75,10 @@ namespace Bramevex.Tests
             using var c = new Client(Server);
             string pseudo = Names.Unique("reg");
             c.Do("click btnToRegister");
+            c.Do("type regBirthDay 31/02/1995");
+            Box(c, "format jour/mois/année");
+            c.Do("type regBirthDay 25/03/1995");
+            Assert.Contains("Input regBirthDay \"25/03/1995\"", c.Show());
             c.Do("click btnRegister");
             Box(c, "au moins ajouter un numéro de téléphone");
             Assert.DoesNotContain(Pink, c.Show()); // the phone is checked first
@@ -204,16 +208,26 @@ namespace Bramevex.Tests
         [Fact]
         public void SocketLogin_SetsThePlayerFromServerLogged_AndAWrongPasswordLeavesNone()
         {
-            using var c = new Client(Server);
-            string pseudo = Names.Unique("sock"), mail = SignUp(c, pseudo);
-            c.Do(new[] { "type loginEmail " + mail, "type loginPwd wrong", "click btnLoginSocket" });
-            c.Frames(0.5);
-            Assert.Null(DataStore.mySelf.pseudo);
-            c.Do(new[] { "type loginPwd " + Names.Pwd, "click btnLoginSocket" });
-            Assert.True(c.Until(() => DataStore.mySelf.pseudo == pseudo));
-            Assert.StartsWith("JOU", DataStore.mySelf.id);
-            Assert.NotEqual("JOU000000", DataStore.mySelf.id);
-            Assert.Equal(Joueur.Mode.PLAYER, DataStore.mySelf.mode);
+            string pseudo = Names.Unique("sock"), mail;
+            using (var c = new Client(Server))
+            {
+                mail = SignUp(c, pseudo);
+                c.Do(new[] { "type loginEmail " + mail, "type loginPwd wrong", "click btnLoginSocket" });
+                c.Frames(0.5);
+                Assert.Null(DataStore.mySelf.pseudo);
+                c.Do(new[] { "type loginPwd " + Names.Pwd, "click btnLoginSocket" });
+                Assert.True(c.Until(() => DataStore.mySelf.pseudo == pseudo));
+                Assert.StartsWith("JOU", DataStore.mySelf.id);
+                Assert.NotEqual("JOU000000", DataStore.mySelf.id);
+                Assert.Equal(Joueur.Mode.PLAYER, DataStore.mySelf.mode);
+            }
+
+            // A normal login after a failed socket login gets its socket messages (the balance).
+            using var n = new Client(Server);
+            n.Do(new[] { "type loginEmail " + mail, "type loginPwd wrong", "click btnLoginSocket" });
+            n.Frames(0.5);
+            n.Login(mail);
+            Assert.True(n.Until(() => n.Text("headerCoins") == "100.00"), n.Show());
         }
 
         [Fact]

@@ -22,10 +22,14 @@ namespace Bramevex.Tests
         public readonly Joueur Self;
         public string Id => Self.id;
 
-        public Account(ServerFixture s, string pseudo, bool register = true)
+        public Account(ServerFixture s, string pseudo, bool register = true) : this(s.Url, pseudo, register)
+        {
+        }
+
+        public Account(string url, string pseudo, bool register = true)
         {
             Pseudo = pseudo;
-            http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(s.Url) };
+            http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(url) };
             if (register)
                 Post("InscriptionMobile", JsonUtility.ToJson(new LoginManager.RegUser("Rabe", "Koto", pseudo, Names.Mail(pseudo), Names.Pwd, Names.Pwd, "1/1/2000", "0340000000", "", "M", "", "Tana", "130")));
             Self = JsonUtility.FromJson<Joueur>(Post("LoginMobile", "{'login':'" + Names.Mail(pseudo) + "','pwd':'" + Names.Pwd + "'}"));

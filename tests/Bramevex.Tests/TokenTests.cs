@@ -1,6 +1,7 @@
 // Tokens and bets (DESIGN jobs 17-21): balance and commission, token history, buy and sell
 // requests, the shop link, a bet on a match in progress and the received bets.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Bramevex.Core;
@@ -87,18 +88,19 @@ namespace Bramevex.Tests
         [Fact]
         public void BuyAndSellRequests_AmountStepsNeverBelowOne_PasswordErrorInRed_SentInGreen_BalanceKept()
         {
-            using var c = new Client(Server);
+            using var s = new Server(new Dictionary<string, string> { ["price"] = "25" });
+            using var c = new Client(s.Url);
             string me = Names.Unique("iap");
             c.Register(me);
             c.Do("click btnTokens");
             string Amount() => c.Text("iapCoins") + " / " + c.Text("iapAr");
-            Assert.Equal("1 / 20 Ar", Amount());
+            Assert.Equal("1 / 25 Ar", Amount()); // the server's price, read when the panel opens
             c.Do("click coinMinus");
-            Assert.Equal("1 / 20 Ar", Amount());
+            Assert.Equal("1 / 25 Ar", Amount());
             c.Do(new[] { "click arPlus", "click coinPlus" });
-            Assert.Equal("4.5 / 90 Ar", Amount());
+            Assert.Equal("4.5 / 112.5 Ar", Amount());
             c.Do(new[] { "click arMinus", "click arMinus" });
-            Assert.Equal("1 / 20 Ar", Amount());
+            Assert.Equal("1 / 25 Ar", Amount());
             c.Do("click coinPlus");
 
             Text message = null;
@@ -109,7 +111,7 @@ namespace Bramevex.Tests
             c.Do(new[] { "type iapPwd " + Names.Pwd, "click btnSell" });
             Assert.True(c.Until(() => c.Find("iapMessage") != null && message.text == "Votre demande a été envoyé."), c.Show());
             Assert.Equal(Color.green, message.color);
-            Assert.Equal(100, new Account(Server, me, false).Self.jeton);
+            Assert.Equal(100, new Account(s.Url, me, false).Self.jeton);
             Assert.Equal("100.00", c.Text("headerCoins"));
         }
 

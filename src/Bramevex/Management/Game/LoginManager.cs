@@ -102,7 +102,7 @@ namespace Bramevex.Management.Game
         public void OnBirthDayEndEdit(string text)
         {
             DateTime day;
-            bool parse = DateTime.TryParse(text, out day);
+            bool parse = DateTime.TryParseExact(text, "d/M/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out day);
             if (parse)
             {
                 string format = string.Format("{0:d/mm/yyyy}", day);

@@ -60,6 +60,11 @@ namespace Bramevex.Management.Net
 
         public void Init(string identifier)
         {
+            // A socket opened under another identifier is not tied to the player now logged in.
+            if (identifier != this.identifier)
+            {
+                Disconnect();
+            }
             this.identifier = identifier;
         }
 
