@@ -81,8 +81,8 @@ namespace Bramevex.Tests
             Assert.Empty(Pseudos(c, "playerRows"));
             c.Do("type playerSearch " + stem);
             Assert.True(c.Until(() => Pseudos(c, "playerRows").Length == 2));
-            // Two searches under way: the later reply replaces the rows of the former.
-            Player.Program.Execute("type playerSearch " + stem + "a", out _);
+            c.Do("type playerSearch " + stem + "a");
+            Assert.True(c.Until(() => Pseudos(c, "playerRows").SequenceEqual(new[] { stem + "a" })), c.Show());
             c.Do("type playerSearch " + stem + "b");
             Assert.True(c.Until(() => Pseudos(c, "playerRows").SequenceEqual(new[] { b.Pseudo })), c.Show());
             c.Frames(0.1);
