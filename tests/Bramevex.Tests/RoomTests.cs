@@ -186,6 +186,21 @@ namespace Bramevex.Tests
             c.Do("click tabPublic");
             Assert.True(c.Until(() => c.Text("noRoom") == "Aucune salle disponible"), "the challenge is listed as public");
 
+            // While hosting a room of one's own, accepting is refused and that lobby stays.
+            c.Do(CreateRoom);
+            Assert.True(c.Until(() => c.Find("panelLobby") != null));
+            string own = DataStore.Lobby.SharpID;
+            c.Do(new[] { "click btnBack", "click tabChallenges" });
+            Assert.True(c.Until(() => Row(host) != null));
+            Click(c, Row(host).gameObject);
+            c.Do("click btnAcceptDefi");
+            Assert.True(Box(c, "Vous êtes déjà dans le match " + own + "."), c.Show());
+            c.Do(new[] { "click msgYes", "click btnToLobby" });
+            Assert.Equal(me, c.Text("prop0/v1/value"));
+            c.Do(new[] { "click btnLeave", "wait 1", "click msgYes", "click tabChallenges" });
+            Assert.True(c.Until(() => Row(host) != null));
+            Click(c, Row(host).gameObject);
+
             c.Do("click btnAcceptDefi");
             Assert.True(c.Until(() => c.Find("panelLobby") != null && c.Find("btnLeave") != null && c.Find("btnReady") == null), "not in the lobby as guest");
             Assert.True(p.ShowUntil("Button btnReady \"Commencer\""));

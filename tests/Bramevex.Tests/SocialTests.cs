@@ -161,6 +161,13 @@ namespace Bramevex.Tests
 
             c.Do("click tabChallenges");
             Assert.True(c.Until(() => MainMenuManager.Instance.serversContainer.GetComponentsInChildren<Room>().Count(r => r.player.text == other) == 1), c.Show());
+
+            // Défier, then the list closed: the room made from the header is public.
+            p.Send("click btnLeave", "wait 1", "click msgYes", "click btnFriends", "wait 1", "click btnDefier", "click btnCloseGames", "click btnCloseFriends");
+            p.Send(RoomTests.CreateRoom);
+            c.Do("click tabPublic");
+            Assert.True(c.Until(() => RoomTests.Row(other) is Bramevex.UI.UIRoomPublic), c.Show());
+            Assert.Equal("2", c.Text("nbDefi/count"));
         }
 
         [Fact]

@@ -68,6 +68,7 @@ namespace Bramevex.Tests
             c.Do("click btnGetOut");
             c.Do("click msgYes");
             Assert.True(c.Until(() => c.Find("panelServers") != null, 15), "the spectator is not back on the room list");
+            Assert.Equal(Bramevex.Core.Joueur.Mode.PLAYER, DataStore.mySelf.mode); // so a match of its own starts
             Dot(p2, 4, 1);
 
             c.Do("click tabInProgress");

@@ -29,11 +29,11 @@ namespace Bramevex.UI
             {
                 buttonDefier.onClick.AddListener(() => {
                     print("DEFIER " + friend.AmiId);
-                    // The challenged friend is kept in DataStore.defie for the game list to read.
-                    DataStore.defie = friend;
                     // FindObjectOfType searches loaded scenes at click time and returns null when
                     // none is present.
                     FindObjectOfType<MainMenuManager>().showGameList();
+                    // The challenged friend is kept in DataStore.defie for the game list to read.
+                    DataStore.defie = friend;
                 });
             }
             if (buttonChat != null)

@@ -9,14 +9,13 @@ namespace Bramevex.UI
         public UIRoomDefi() { }
         
         /// <summary>
-        /// Shows the challenge details and makes this challenge the current lobby.
+        /// Shows the challenge details; accepting it (ChallengeManager) makes it the current lobby.
         /// </summary>
         public override void OnView()
         {
             // FindObjectOfType scans the loaded scene on each view; it needs a ChallengeManager to
             // be present.
             UnityEngine.Object.FindObjectOfType<ChallengeManager>().showChallengeInfo(defi);
-            DataStore.Lobby = defi;
         }
 
         public void Init(DefiInfo defi)

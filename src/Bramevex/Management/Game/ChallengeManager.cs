@@ -1,4 +1,5 @@
 using Bramevex.Core;
+using Bramevex.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -38,7 +39,12 @@ namespace Bramevex.Management.Game
         private void Accept()
         {
             panel.SetActive(false);
-            // As UIRoomPublic.OnView: the player joins as the guest.
+            // As UIRoomPublic.OnView: no joining while in a lobby; the player joins as the guest.
+            if (DataStore.LobbyJoined)
+            {
+                UIMessageBox.OnMessageBox("Information", "Vous êtes déjà dans le match " + DataStore.Lobby.SharpID + ".", UIMessageBox.MessageType.YES, null);
+                return;
+            }
             DataStore.Lobby = defi;
             DataStore.Lobby.pseudo2 = DataStore.mySelf.pseudo;
             BoardManager.boardSize = defi.GetSurfaceNumber();

@@ -156,6 +156,8 @@ namespace Bramevex.Management.Game
             Application.runInBackground = true;
             DataStore.LobbyJoined = false;
             DataStore.isSpectator = false;
+            if (DataStore.mySelf != null)
+                DataStore.mySelf.mode = Joueur.Mode.PLAYER;
 
             windowLobby.Initialize();
             loading.Init();
@@ -989,6 +991,8 @@ namespace Bramevex.Management.Game
 
         public void showGameList()
         {
+            // A challenged friend is chosen again each time the list opens (UIEFriend sets it after).
+            DataStore.defie = null;
             // Stops a second game from being opened while a lobby is joined. The message names the
             // current one.
             if (!DataStore.LobbyJoined)
