@@ -213,7 +213,12 @@ namespace Player
             loading.jtext = Ui.Label(loading.transform, "loadingText", "Chargement").gameObject.AddComponent<JuicedText>();
             var icon = Ui.Image(loading.transform, "icon", Color.white).gameObject;
             icon.AddComponent<Rotate>();
-            icon.AddComponent<UIAnimateSprite>().sprites = Enumerable.Range(0, 4).Select(k => Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), Vector2.zero)).ToArray();
+            icon.AddComponent<UIAnimateSprite>().sprites = Enumerable.Range(0, 4).Select(k =>
+            {
+                Sprite s = Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), Vector2.zero);
+                s.name = "loading" + k;
+                return s;
+            }).ToArray();
 
             menu.loginManager = login;
             root.SetActive(true);

@@ -227,12 +227,13 @@ namespace Player
         /// <summary>Many sibling sprites of one colour (a board's squares) make one line.</summary>
         static List<string> Collapse(List<string> lines)
         {
-            var groups = lines.Where(l => l.StartsWith("Sprite ")).GroupBy(l => l.Substring(l.LastIndexOf(' ') + 1)).Where(g => g.Count() > 8).ToList();
+            string Colour(string l) => l.Split(' ')[3];
+            var groups = lines.Where(l => l.StartsWith("Sprite ")).GroupBy(Colour).Where(g => g.Count() > 8).ToList();
             foreach (var g in groups)
             {
                 string first = g.First();
                 int at = lines.IndexOf(first);
-                lines.RemoveAll(l => l.StartsWith("Sprite ") && l.EndsWith(" " + g.Key));
+                lines.RemoveAll(l => l.StartsWith("Sprite ") && Colour(l) == g.Key);
                 lines.Insert(at, "Sprite x" + g.Count() + " " + g.Key + " (" + first.Split(' ')[1] + " ... " + g.Last().Split(' ')[1] + ")");
             }
             return lines;
@@ -268,6 +269,14 @@ namespace Player
             var graphic = go.GetComponent<Graphic>();
             if (graphic && go.GetComponent<BaseMeshEffect>() && graphic.renderedVertices != null && graphic.renderedVertices.Length > 0)
                 parts.Add("vertices " + string.Join(" ", graphic.renderedVertices.Select(v => Hex(v.color)).Distinct().Take(4)));
+            // What the effects change: scale, rotation, the image's sprite, the material's colour.
+            int own = parts.Count;
+            Transform t = go.transform;
+            if (t.localScale != Vector3.one) parts.Add("scale " + V3(t.localScale));
+            if (t.localEulerAngles != Vector3.zero) parts.Add("rotation " + V3(t.localEulerAngles));
+            if (image && image.sprite) parts.Add("sprite " + image.sprite.name);
+            if (graphic && graphic.material) parts.Add("material " + Hex(graphic.material.color));
+            if (own == 0 && parts.Count > 0) parts.Insert(0, go.name);
             return parts.Count == 0 ? null : string.Join(" ", parts);
         }
 
@@ -285,6 +294,7 @@ namespace Player
 
         static string F(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
         static string V(Vector3 v) => "(" + F(v.x) + "," + F(v.y) + ")";
+        static string V3(Vector3 v) => "(" + F(v.x) + "," + F(v.y) + "," + F(v.z) + ")";
 
         static string Hex(Color c)
         {

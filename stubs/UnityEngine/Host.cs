@@ -33,8 +33,8 @@ namespace UnityEngine
         /// <summary>A scene builder; LoadScene finds it by name, case-insensitively.</summary>
         public static void RegisterScene(string name, Action build) => s_Scenes[name] = new KeyValuePair<string, Action>(name, build);
 
-        /// <summary>One frame: Start, Update, coroutines, LateUpdate, end-of-frame coroutines,
-        /// destroys, then a pending scene load.</summary>
+        /// <summary>One frame: Start, Update, coroutines, LateUpdate, Start of what was enabled
+        /// meanwhile, end-of-frame coroutines, destroys, then a pending scene load.</summary>
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -45,6 +45,8 @@ namespace UnityEngine
             Send("Update", false);
             Resume(false);
             Send("LateUpdate", false);
+            // What was enabled during the frame has started before the end-of-frame coroutines.
+            while (Send("Start", true)) { }
             Resume(true);
             FlushDestroys();
             foreach (var op in s_Loads.ToArray())

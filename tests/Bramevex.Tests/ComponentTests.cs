@@ -1,5 +1,6 @@
 // Job 23: the scene components do their effect where the Player's screens place them; the public
 // calls of FontController and UIWindowLobby, which no screen makes.
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -39,7 +40,9 @@ namespace Bramevex.Tests
             Transform frame = c.Find("msgTitle").transform.parent;
             Material blur = frame.parent.GetComponent<UIBlur>().material;
             Assert.InRange(frame.localScale.x, 0.9f, 0.99f);
+            Assert.Matches(@"\n    frame scale \(0\.9\d*,0\.9\d*,1\)\n", c.Show());
             Assert.True(c.Until(() => frame.localScale == Vector3.one && blur.color == new Color(0.75f, 0.75f, 0.75f)));
+            Assert.Contains("MessageBox(Clone) material #BFBFBF\n    frame\n", c.Show());
             c.Do("click msgYes");
             Assert.Null(c.Find("msgTitle"));
             Assert.True(frame.localScale.x < 0.6f); // shrunk, then hidden
@@ -54,14 +57,24 @@ namespace Bramevex.Tests
             MainMenuManager.setInProgress(false);
 
             GameObject ws = WSManager.Instance.gameObject;
-            c.Do("click btnSport");
+            // The overlay switched on during a frame (as a socket message does): the icon has
+            // started before its end-of-frame animation step.
+            IEnumerator InAFrame()
+            {
+                yield return null;
+                MainMenuManager.Instance.ToPariSportif();
+            }
+            MainMenuManager.Instance.StartCoroutine(InAFrame());
+            c.Frame();
             GameObject icon = c.Find("loading/icon");
+            Assert.Contains("\n    icon sprite loading0\n", c.Show());
             var seen = new HashSet<Sprite>();
             for (int i = 0; i < 10; i++, c.Frame())
                 seen.Add(icon.GetComponent<Image>().sprite);
             Assert.Subset(icon.GetComponent<UIAnimateSprite>().sprites.ToHashSet(), seen.Where(s => s).ToHashSet());
             Assert.Equal(4, seen.Count(s => s));
             Assert.True(icon.transform.localEulerAngles.z > 0);
+            Assert.Matches(@"\n    icon rotation \(0,0,[\d.]+\) sprite loading\d\n", c.Show());
 
             Assert.True(c.Until(() => c.Find("containerPari") != null));
             Assert.True(ws && ws.GetComponent<DoNotDestroy>() && WSManager.Instance.gameObject == ws);

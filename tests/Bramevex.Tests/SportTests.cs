@@ -49,17 +49,26 @@ namespace Bramevex.Tests
             Assert.Null(c.Find("panelMore"));
             c.Do("click btnClosePari");
 
-            c.Do("click MATCH");
-            Assert.Null(c.Find("SUB_PARI"));
-            c.Do("click day_3");
-            Assert.Equal("3", c.Text("SUB_MATCH/txt_date"));
-
-            // The news and activity tabs print the data they load.
+            // The match rows come without an error; the news and activity tabs print their data.
             TextWriter err0 = Console.Error;
             var err = new StringWriter();
             Console.SetError(err);
             try
             {
+                c.Do("click MATCH");
+                Assert.Null(c.Find("SUB_PARI"));
+                Assert.True(c.Until(() => c.Find("containerMatch").transform.childCount == 2), c.Show());
+                c.Frames(0.05); // the rows start
+                Assert.Contains("Button elm_match(Clone) \"Zébus FC\" | \"2 - 1\" | \"Baobab United\" | \"2024-05-25\" | \"15:00\"", c.Show());
+                c.Do("click elm_match(Clone)#2");
+                Assert.NotNull(c.Find("panelMatchDetails"));
+                c.Do(new[] { "click btnCloseMatch", "click btnFilterMatch" });
+                c.Frames(0.3);
+                Assert.Equal(2, c.Find("containerMatch").transform.childCount);
+                Assert.DoesNotContain("Exception", err.ToString());
+                c.Do("click day_3");
+                Assert.Equal("3", c.Text("SUB_MATCH/txt_date"));
+
                 c.Do("click ACTUALITE");
                 Assert.True(c.Until(() => err.ToString().Contains("Reprise du championnat")));
                 Assert.NotNull(c.Find("SUB_ACTUALITE"));

@@ -3,6 +3,7 @@ namespace Bramevex.Core
     /// <summary>
     /// Flat match record. score1 and score2 are shown as "score1 - score2" by UIPSMatch.
     /// </summary>
+    [System.Serializable]
     public class PSMatch
     {
         

@@ -45,9 +45,6 @@ namespace Bramevex.UI
             label_hour.text = match.heurematchsport;
             label_home_name.text = match.equipe1;
             label_visitor_name.text = match.equipe2;
-
-
-            button.onClick.AddListener(onClick);
         }
 
 

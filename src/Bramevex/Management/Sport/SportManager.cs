@@ -22,7 +22,7 @@ namespace Bramevex.Management.Sport
 
         internal void OnFilterMatch()
         {
-
+            OnMatchLoad();
         }
 
         internal void OnFilterPari()
@@ -90,8 +90,8 @@ namespace Bramevex.Management.Sport
                     if (msg[0].value == "Success")
                     {
                         print(msg[1].value);
-                        // Only the bet list reaches the UI here; the match, news and activity
-                        // loaders below only print their payload.
+                        // The bet and match lists reach the UI; the news and activity loaders
+                        // below only print their payload.
                         UISportManager.Instance.OnPari(msg[1].value);
                     }
                     else
@@ -125,6 +125,7 @@ namespace Bramevex.Management.Sport
                     if (msg[0].value == "Success")
                     {
                         print(msg[1].value);
+                        UISportManager.Instance.OnMatch(msg[1].value);
                     }
                     else
                     {

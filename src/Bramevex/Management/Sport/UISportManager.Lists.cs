@@ -20,5 +20,19 @@ namespace Bramevex.Management.Sport
                 row.SendMessage("Init", pari);
             }
         }
+
+        /// <summary>
+        /// Lists the matches (a JSON array of PSMatch) under containerMatch, one UIPSMatch row each.
+        /// </summary>
+        public void OnMatch(string json)
+        {
+            containerMatch.ClearChilds();
+            foreach (PSMatch match in json.ToArray<PSMatch>())
+            {
+                UIPSMatch row = Instantiate(elm_match, containerMatch);
+                row.gameObject.SetActive(true);
+                row.SendMessage("Init", match);
+            }
+        }
     }
 }
