@@ -197,7 +197,9 @@ namespace Bramevex.Tests
             Assert.True(Box(c, "Vous êtes déjà dans le match " + own + "."), c.Show());
             c.Do(new[] { "click msgYes", "click btnToLobby" });
             Assert.Equal(me, c.Text("prop0/v1/value"));
-            c.Do(new[] { "click btnLeave", "wait 1", "click msgYes", "click tabChallenges" });
+            c.Do("click btnLeave");
+            Assert.True(Box(c, "Vous venez de détruire la salle."));
+            c.Do(new[] { "click msgYes", "click tabChallenges" });
             Assert.True(c.Until(() => Row(host) != null));
             Click(c, Row(host).gameObject);
 

@@ -163,7 +163,11 @@ namespace Bramevex.Tests
             Assert.True(c.Until(() => MainMenuManager.Instance.serversContainer.GetComponentsInChildren<Room>().Count(r => r.player.text == other) == 1), c.Show());
 
             // Défier, then the list closed: the room made from the header is public.
-            p.Send("click btnLeave", "wait 1", "click msgYes", "click btnFriends", "wait 1", "click btnDefier", "click btnCloseGames", "click btnCloseFriends");
+            p.Send("click btnLeave");
+            Assert.True(p.ShowUntil("détruire la salle"), p.Errors);
+            p.Send("click msgYes", "click btnFriends");
+            Assert.True(p.ShowUntil("btnDefier"), p.Errors);
+            p.Send("click btnDefier", "click btnCloseGames", "click btnCloseFriends");
             p.Send(RoomTests.CreateRoom);
             c.Do("click tabPublic");
             Assert.True(c.Until(() => RoomTests.Row(other) is Bramevex.UI.UIRoomPublic), c.Show());

@@ -57,7 +57,7 @@ namespace Bramevex.Tests
             {
                 c.Do("click MATCH");
                 Assert.Null(c.Find("SUB_PARI"));
-                Assert.True(c.Until(() => c.Find("containerMatch").transform.childCount == 2), c.Show());
+                Assert.True(c.Until(() => c.Find("containerMatch")?.transform.childCount == 2), c.Show());
                 c.Frames(0.05); // the rows start
                 Assert.Contains("Button elm_match(Clone) \"Zébus FC\" | \"2 - 1\" | \"Baobab United\" | \"2024-05-25\" | \"15:00\"", c.Show());
                 c.Do("click elm_match(Clone)#2");
