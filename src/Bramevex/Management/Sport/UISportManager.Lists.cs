@@ -1,6 +1,6 @@
 using Bramevex.Core;
-using Bramevex.UI;
 using Bramevex.Util;
+using UnityEngine;
 
 namespace Bramevex.Management.Sport
 {
@@ -11,14 +11,7 @@ namespace Bramevex.Management.Sport
         /// </summary>
         public void OnPari(string json)
         {
-            containerPari.ClearChilds();
-            foreach (PSPari pari in json.ToArray<PSPari>())
-            {
-                UIPSPari row = Instantiate(elm_pari, containerPari);
-                row.gameObject.SetActive(true);
-                // Init is private: a scene reaches it by message.
-                row.SendMessage("Init", pari);
-            }
+            List<PSPari>(json, elm_pari, containerPari);
         }
 
         /// <summary>
@@ -26,12 +19,18 @@ namespace Bramevex.Management.Sport
         /// </summary>
         public void OnMatch(string json)
         {
-            containerMatch.ClearChilds();
-            foreach (PSMatch match in json.ToArray<PSMatch>())
+            List<PSMatch>(json, elm_match, containerMatch);
+        }
+
+        void List<T>(string json, Component element, Transform container)
+        {
+            container.ClearChilds();
+            foreach (T item in json.ToArray<T>())
             {
-                UIPSMatch row = Instantiate(elm_match, containerMatch);
+                Component row = Instantiate(element, container);
                 row.gameObject.SetActive(true);
-                row.SendMessage("Init", match);
+                // Init is private: a scene reaches it by message.
+                row.SendMessage("Init", item);
             }
         }
     }
