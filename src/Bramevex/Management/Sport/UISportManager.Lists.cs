@@ -11,7 +11,7 @@ namespace Bramevex.Management.Sport
         /// </summary>
         public void OnPari(string json)
         {
-            List<PSPari>(json, elm_pari, containerPari);
+            ListRows<PSPari>(json, elm_pari, containerPari);
         }
 
         /// <summary>
@@ -19,10 +19,10 @@ namespace Bramevex.Management.Sport
         /// </summary>
         public void OnMatch(string json)
         {
-            List<PSMatch>(json, elm_match, containerMatch);
+            ListRows<PSMatch>(json, elm_match, containerMatch);
         }
 
-        void List<T>(string json, Component element, Transform container)
+        void ListRows<T>(string json, Component element, Transform container)
         {
             container.ClearChilds();
             foreach (T item in json.ToArray<T>())
