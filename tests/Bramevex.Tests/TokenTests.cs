@@ -2,6 +2,7 @@
 // requests, the shop link, a bet on a match in progress and the received bets.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Bramevex.Core;
@@ -83,6 +84,18 @@ namespace Bramevex.Tests
             Assert.Equal(JetonManager.Instance.green, win.GetComponent<Image>().color);
             Assert.Equal(JetonManager.Instance.white, stake.GetComponent<Image>().color);
             Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", string.Join(" ", Fields(win, "__date__", "__heure__")));
+        }
+
+        [Fact]
+        public void BalanceCommissionAndPrice_SentWithADot_AreReadInACommaCulture()
+        {
+            using var s = new Server(new Dictionary<string, string> { ["balance"] = "100.5", ["commission"] = "12.5", ["price"] = "22.5" });
+            using var c = new Client(s.Url);
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            c.Register(Names.Unique("fr"));
+            Assert.True(c.Until(() => c.Text("headerCoins") == "100,50" && Conf.commission == 12.5), c.Show());
+            c.Do("click btnTokens");
+            Assert.Equal("22,5 Ar", c.Text("iapAr"));
         }
 
         [Fact]

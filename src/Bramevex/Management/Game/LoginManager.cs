@@ -312,7 +312,7 @@ namespace Bramevex.Management.Game
             WebUtil web = new WebUtil(this, "Jeton?action=prix", true);
             yield return web.coroutine;
             double ar = 0;
-            var result = double.TryParse(web.result.ToString(), out ar);
+            var result = double.TryParse(web.result.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out ar);
             if (!result)
             {
                 UIMessageBox.OnMessageBox("Erreur de réseau", "Veuillez vérifier votre connexion puis redémarrer l'application.", UIMessageBox.MessageType.YES, delegate

@@ -255,11 +255,11 @@ namespace Bramevex.Management.Game
 
                 case "IAPP":
                     // Only the first entry's value is used as the commission, of matches and of
-                    // bets. The parse uses the current culture and throws on text it cannot read.
+                    // bets. The server writes it with a dot, whatever the device's culture.
                     var dd = JsonHelper.ToArray<WSMessage>((string)data.message);
                     if (dd.Length > 0)
                     {
-                        Conf.commission = Conf.IAPPpari = double.Parse(dd[0].value);
+                        Conf.commission = Conf.IAPPpari = double.Parse(dd[0].value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     break;
                 case "attemptReady":
@@ -329,9 +329,9 @@ namespace Bramevex.Management.Game
                     break;
 
                 case "coin":
-                    // Parsed with the current culture. A missing or malformed "coin" field throws
-                    // inside the handler.
-                    DataStore.COIN = double.Parse(data["coin"]);
+                    // The server writes the balance with a dot. A missing or malformed "coin" field
+                    // throws inside the handler.
+                    DataStore.COIN = double.Parse(data["coin"], System.Globalization.CultureInfo.InvariantCulture);
 
                     break;
                 case "mouvement":
