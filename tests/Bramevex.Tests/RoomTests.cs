@@ -209,6 +209,18 @@ namespace Bramevex.Tests
         }
 
         [Fact]
+        public void Challenges_WithTheServerGone_NoneIsListedAndTheOverlayGoes()
+        {
+            var s = new Server();
+            using var c = new Client(s.Url);
+            c.Register(Names.Unique("dg"));
+            s.Dispose();
+            c.Do("click tabChallenges");
+            Assert.True(c.Until(() => c.Text("rooms/empty(Clone)") == "Aucun défi trouvé"), c.Show());
+            Assert.Null(c.Find("inProgress"));
+        }
+
+        [Fact]
         public void RoomFrames_ListEachRoomOnce_AndShowTheEmptyTextOnlyWhenNoneIsLeft()
         {
             using var s = new Server();

@@ -655,7 +655,7 @@ namespace Bramevex.Management.Game
             setInProgress(false);
         }
         /// <summary>
-        /// There is no try block here, so a parse failure leaves the loading overlay on screen.
+        /// A reply that cannot be read leaves the list empty.
         /// </summary>
         System.Collections.IEnumerator _getDefiServers()
         {
@@ -665,8 +665,15 @@ namespace Bramevex.Management.Game
             WebUtil webUtil = new WebUtil(this, "Match?action=rechecherDefPrive");
             DataStore.challenges = new List<DefiInfo>();
             yield return webUtil.coroutine;
-            print(webUtil.result.ToString());
-            DataStore.challenges = webUtil.result.ToString().ToArray<DefiInfo>().ToList();
+            try
+            {
+                print(webUtil.result.ToString());
+                DataStore.challenges = webUtil.result.ToString().ToArray<DefiInfo>().ToList();
+            }
+            catch (System.Exception e)
+            {
+                Logger.LogException(e);
+            }
 
 
 
