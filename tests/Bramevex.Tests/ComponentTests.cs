@@ -43,9 +43,12 @@ namespace Bramevex.Tests
             Assert.Matches(@"\n    frame scale \(0\.9\d*,0\.9\d*,1\)\n", c.Show());
             Assert.True(c.Until(() => frame.localScale == Vector3.one && blur.color == new Color(0.75f, 0.75f, 0.75f)));
             Assert.Contains("MessageBox(Clone) material #BFBFBF\n    frame\n", c.Show());
-            c.Do("click msgYes");
-            Assert.Null(c.Find("msgTitle"));
-            Assert.True(frame.localScale.x < 0.6f); // shrunk, then hidden
+            // Frames of 20 ms, so a slow machine's long frame cannot hide the box before it shrinks.
+            Program.Execute("click msgYes", out _);
+            for (int i = 0; i < 3; i++)
+                Host.Frame(0.02f);
+            Assert.True(frame.localScale.x < 0.6f && c.Find("msgTitle") != null); // shrunk, then hidden
+            Assert.True(c.Until(() => c.Find("msgTitle") == null));
 
             c.Login(Names.Mail(pseudo));
             c.Frames(0.5); // the room list comes
@@ -78,6 +81,10 @@ namespace Bramevex.Tests
 
             Assert.True(c.Until(() => c.Find("containerPari") != null));
             Assert.True(ws && ws.GetComponent<DoNotDestroy>() && WSManager.Instance.gameObject == ws);
+            // A scene loaded again brings a second copy: it goes with its object, the first stays.
+            var copy = new GameObject("WSManager", typeof(DoNotDestroy));
+            Assert.True(c.Until(() => !copy));
+            Assert.True(ws.GetComponent<DoNotDestroy>());
             var binding = BindingManager.Instance; // as the Game scene makes it
             c.Do("click btnBack");
             Assert.True(c.Until(() => c.Find("panelLogin") != null));

@@ -16,10 +16,10 @@ namespace Bramevex.Util
 
         void LateUpdate()
         {
-            // Destroy(Instance) removes the component only, not its GameObject.
-            if (Instance != this)
+            // A later copy is removed with its GameObject, once: a destroyed Instance reads as false.
+            if (Instance && Instance != this)
             {
-                Destroy(Instance);
+                Destroy(Instance.gameObject);
             }
         }
     }
