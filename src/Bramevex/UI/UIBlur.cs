@@ -59,7 +59,7 @@ namespace Bramevex.UI
             }
             if (m_Material != null)
             {
-                m_Material.SetFloat("_Size", to);
+                m_Material.SetFloat("_Radius", to);
                 m_Material.color = B;
             }
                 

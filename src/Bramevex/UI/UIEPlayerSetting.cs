@@ -24,8 +24,8 @@ namespace Bramevex.UI
                     print("SUPPRIMER");
                     PlayerPrefs.DeleteKey(mailText.text);
                     string t = PlayerPrefs.GetString("players");
-                    // For example, "a@x;b@x;" minus "a@x;" leaves "b@x;".
-                    t = t.Replace(mailText.text + ";", string.Empty);
+                    // For example, "a@x;b@x;" minus "a@x;" leaves "b@x;" ("ba@x;" stays whole).
+                    t = (";" + t).Replace(";" + mailText.text + ";", ";").Substring(1);
 
                     PlayerPrefs.SetString("players", t);
                 }

@@ -62,9 +62,10 @@ namespace Bramevex.UI
 			Instance.yes.SetActive(true);
             Instance.no.SetActive(type == MessageType.YES_NO);
 
-            // Old yes listeners are cleared so an earlier onOk does not run again. onOk is added
+            // Old listeners are cleared so an earlier onOk does not run again. onOk is added
             // before killMessage, so it runs first.
             Instance.yes.onClick.RemoveAllListeners();
+            Instance.no.onClick.RemoveAllListeners();
             if (onOk != null)
                 Instance.yes.onClick.AddListener(onOk);
             Instance.yes.onClick.AddListener(Instance.killMessage);

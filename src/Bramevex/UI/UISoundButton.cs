@@ -22,16 +22,15 @@ namespace Bramevex.UI
         {
             this.button = base.GetComponent<Button>();
             EventTrigger m_trigger = base.GetComponent<EventTrigger>();
-            // Only a newly added EventTrigger gets the sound entry; if one already exists on the
-            // object, no entry is added here.
+            // The sound entry is added to the object's EventTrigger, which is added if missing.
             if (m_trigger == null)
             {
                 m_trigger = this.button.gameObject.AddComponent<EventTrigger>();
-                EventTrigger.Entry entry = new EventTrigger.Entry();
-                entry.eventID = EventTriggerType.PointerDown;
-                entry.callback.AddListener((BaseEventData e) => { OnClick(); });
-                m_trigger.triggers.Add(entry);
             }
+            EventTrigger.Entry entry = new EventTrigger.Entry();
+            entry.eventID = EventTriggerType.PointerDown;
+            entry.callback.AddListener((BaseEventData e) => { OnClick(); });
+            m_trigger.triggers.Add(entry);
         }
 
         void OnClick()

@@ -266,6 +266,7 @@ namespace Bramevex.Management.Game
             catch
             {
                 Logger.Log("no data");
+                DataStore.Players = new Joueur[0];
             }
             w.Dispose();
             foreach (Joueur joueur in DataStore.Players)

@@ -105,8 +105,8 @@ namespace Bramevex.Management.Game
             bool parse = DateTime.TryParseExact(text, "d/M/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out day);
             if (parse)
             {
-                string format = string.Format("{0:d/mm/yyyy}", day);
-                regBirthDay.text = text;
+                string format = string.Format(CultureInfo.InvariantCulture, "{0:d/MM/yyyy}", day);
+                regBirthDay.text = format;
             }
             else
             {
@@ -267,14 +267,14 @@ namespace Bramevex.Management.Game
             yield return webUtil.coroutine;
 
             MainMenuManager.setInProgress(false);
-            if (webUtil.result.ToString().Trim() == "true")
+            if (webUtil.result?.Trim() == "true")
             {
                 UIMessageBox.OnMessageBox("Inscription validée", "Votre inscription a bien été approuvée, il ne reste plus qu'à se connecter.", UIMessageBox.MessageType.YES);
                 ToLogin();
             }
             else
             {
-                UIMessageBox.OnMessageBox("Erreur", webUtil.result.ToString().Trim(), UIMessageBox.MessageType.YES);
+                UIMessageBox.OnMessageBox("Erreur", webUtil.result?.Trim(), UIMessageBox.MessageType.YES);
             }
         }
 
@@ -283,7 +283,7 @@ namespace Bramevex.Management.Game
             WWW www = new WWW(Conf.route + "Configuration?action=apk_version");
             yield return www;
             print($"APP_V: {Application.version}, WEB_V: {www.text}");
-            if (www.text.Trim() != Application.version)
+            if (string.IsNullOrEmpty(www.error) && www.text.Trim() != Application.version)
             {
                 Debug.Log($"-{www.text}-{Application.version}-");
                 UIMessageBox.OnMessageBox("Mise à jour requise", $"La version de votre application est obsolète ({Application.version}), la version {www.text} est requise. Veuillez mettre à jour Bramevex Games puis relancez l'application.", UIMessageBox.MessageType.YES, () =>
