@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class UIAlpha : MonoBehaviour
 {
     [Range(0, 255)]
-    public float targetAlpha = 0.772f;
+    public float targetAlpha = 197f;
     public float time = 0.2f;
     private void OnEnable()
     {

@@ -26,6 +26,8 @@ namespace Bramevex
             using (WWW www = new WWW(route + url))
             {
                 Logger.Log("Try to use www...");
+                while (!www.isDone)
+                    yield return null;
                 yield return www.text;
                 Logger.Log("after www request...");
                 try

@@ -86,6 +86,9 @@ namespace Bramevex.Util
                 // 기존 파일이 없으면 새로 다운받아라!
                 WWW www = new WWW(url);
                 yield return www;
+                // A failed download is neither cached nor shown.
+                if (!string.IsNullOrEmpty(www.error))
+                    yield break;
 
                 // 텍스쳐에 붙이기! 
                 Texture2D tex = new Texture2D(1, 1, TextureFormat.ETC2_RGBA8, false);
