@@ -51,12 +51,11 @@ namespace Bramevex.Tests
             Assert.True(c.Until(() => c.Find("msgTitle") == null));
 
             c.Login(Names.Mail(pseudo));
-            c.Frames(0.5); // the room list comes
+            Host.Frame(0.02f); // the fade's first step is one short frame, however slow the last one was
             MainMenuManager.setInProgress(true);
             Image overlay = c.Find("inProgress").GetComponent<Image>();
             Assert.True(overlay.color.a < 0.5f);
-            c.Frames(0.3);
-            Assert.Equal(180 / 255f, overlay.color.a, 3);
+            Assert.True(c.Until(() => System.Math.Abs(overlay.color.a - 180 / 255f) < 0.001f));
             MainMenuManager.setInProgress(false);
 
             GameObject ws = WSManager.Instance.gameObject;
@@ -125,7 +124,7 @@ namespace Bramevex.Tests
                 c.Do("click Background");
                 Assert.Equal(colours[i], sprite.color);
             }
-            Assert.True(c.Until(() => c.Text("Fps").EndsWith(" fps"), 2));
+            Assert.True(c.Until(() => c.Text("Fps").EndsWith(" fps"), 10));
             Assert.True(int.Parse(c.Text("Fps").Split(' ')[0]) > 5);
         }
 

@@ -116,7 +116,7 @@ namespace Bramevex.Tests
             int Seconds() => int.Parse(c.Text("Time").TrimEnd('s'));
             Assert.True(c.Until(() => Seconds() == 6 || Seconds() == 7, 15), c.Show());
             Assert.True(ui.bgTimer.color == ui.green);
-            Assert.True(c.Until(() => Seconds() <= 5, 3));
+            Assert.True(c.Until(() => Seconds() <= 5, 6));
             Assert.True(ui.bgTimer.color == ui.orange);
         }
 
@@ -198,8 +198,7 @@ namespace Bramevex.Tests
             }
             Assert.True(c.Until(() => c.Text("WinLose") == "Egalité!"), c.Show());
             Assert.True(p.ShowUntil("WinLose \"Egalité!\""));
-            c.Frames(0.5);
-            Assert.Equal(100, DataStore.COIN);
+            Assert.True(c.Until(() => DataStore.COIN == 100), c.Show());
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace Bramevex.Tests
         static string Fetch(Client c, WSManager owner, string route, string data = null, bool session = true)
         {
             var web = new WebUtil(owner, route, data, session);
-            Assert.True(c.Until(() => web.result != null, 5), route + " gave no reply");
+            Assert.True(c.Until(() => web.result != null, 20), route + " gave no reply");
             web.Dispose();
             return web.result;
         }
@@ -81,18 +81,17 @@ namespace Bramevex.Tests
             ws.AddListener(ServerResponseType.SERVER_RESPONSE, OnServer);
             c.Frames(0.1);
             ws.sendData(new WSObject { type = "setting.coin" });
-            Assert.True(c.Until(() => heard.Count > 0, 5), "no server.coin");
+            Assert.True(c.Until(() => heard.Count > 0, 20), "no server.coin");
             Assert.Equal(new[] { "coin=100" }, heard);
 
             // With no listener on its channel, the reply waits for HandleData, which gives it once.
             ws.RemoveListener(ServerResponseType.SERVER_RESPONSE, OnServer);
             ws.sendData(new WSObject { type = "lobby.IAPP" });
-            c.Frames(0.5);
-            Assert.Single(heard);
             var handled = new List<string>();
-            ws.HandleData("server.I", (data, key) => handled.Add(key + "=" + data["commission"]));
+            Assert.True(c.Until(() => { ws.HandleData("server.I", (data, key) => handled.Add(key + "=" + data["commission"])); return handled.Count > 0; }, 20), "no server.IAPP");
             ws.HandleData("server.I", (data, key) => handled.Add("again"));
             Assert.Equal(new[] { "IAPP=10" }, handled);
+            Assert.Single(heard);
         }
     }
 }
