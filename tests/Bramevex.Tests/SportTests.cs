@@ -5,6 +5,7 @@ using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Bramevex.Management.Game;
+using Bramevex.Management.Sport;
 using BrunoMikoski.TextJuicer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,9 +63,9 @@ namespace Bramevex.Tests
                 Assert.Contains("Button elm_match(Clone) \"Zébus FC\" | \"2 - 1\" | \"Baobab United\" | \"2024-05-25\" | \"15:00\"", c.Show());
                 c.Do("click elm_match(Clone)#2");
                 Assert.NotNull(c.Find("panelMatchDetails"));
+                Transform listed = UISportManager.Instance.containerMatch.GetChild(0);
                 c.Do(new[] { "click btnCloseMatch", "click btnFilterMatch" });
-                c.Frames(0.3);
-                Assert.Equal(2, c.Find("containerMatch").transform.childCount);
+                Assert.True(c.Until(() => !listed && UISportManager.Instance.containerMatch.childCount == 2), c.Show());
                 Assert.DoesNotContain("Exception", err.ToString());
                 c.Do("click day_3");
                 Assert.Equal("3", c.Text("SUB_MATCH/txt_date"));
@@ -84,9 +85,9 @@ namespace Bramevex.Tests
             Assert.Equal("Paramètres des paris sportifs", c.Text("SUB_PARAMETRE/parametre"));
 
             // The bet tab again lists the bets anew, not twice.
+            Transform bet = UISportManager.Instance.containerPari.GetChild(0);
             c.Do("click PARI");
-            c.Frames(0.3);
-            Assert.Equal(3, Rows(c));
+            Assert.True(c.Until(() => !bet && Rows(c) == 3), c.Show());
             Assert.True(c.Find("PARI").GetComponent<Image>().color != c.Find("MATCH").GetComponent<Image>().color);
 
             c.Do("click btnBack");
