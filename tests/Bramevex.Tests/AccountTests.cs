@@ -1,4 +1,4 @@
-// The account jobs through the menu as a player uses it: start, registration, login (version,
+// The account steps through the menu as a player uses it: start, registration, login (version,
 // maintenance, token price, commission), remember me and automatic login, saved accounts, logout,
 // socket login, profile and settings; then the login's own checks.
 using System;

@@ -1,4 +1,4 @@
-// Job 23: the scene components do their effect where the Player's screens place them; the public
+// The scene components do their effect where the Player's screens place them; the public
 // calls of FontController and UIWindowLobby, which no screen makes.
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// The dot game (DESIGN job 12): two players, the in-process Client and a Peer process, on the form's
+// The dot game: two players, the in-process Client and a Peer process, on the form's
 // default room (5x5 grid, 5 points, 15 s a move, stakes 10 and 10); and the rules it rests on.
 using System.IO;
 using System.Linq;

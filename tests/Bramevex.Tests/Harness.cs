@@ -1,4 +1,4 @@
-// What the job tests share: the server stand-in started once in-process, a player driven
+// What the tests share: the server stand-in started once in-process, a player driven
 // in-process (Client) and a second player as its own process (Peer).
 using System;
 using System.Collections.Generic;

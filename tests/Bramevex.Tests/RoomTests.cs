@@ -1,4 +1,4 @@
-// Jobs 8-11: public rooms with live CREATED/DELETED, the creation form, the lobby (join, ready,
+// Public rooms with live CREATED/DELETED, the creation form, the lobby (join, ready,
 // start, cancel, quit) and private challenges; then the menu's room and lobby frame handlers.
 using System.Collections.Concurrent;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The rules the jobs rest on: room values, named parameters, JSON arrays and the creation form.
+// The rules the game rests on: room values, named parameters, JSON arrays and the creation form.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Friends, chat, challenges to friends and notifications (DESIGN jobs 14-16), with the Client and
+// Friends, chat, challenges to friends and notifications, with the Client and
 // Peers; other accounts that only need the server are driven through its routes (Account).
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job 13: two Player processes play; the in-process player lists the match, watches it (board
+// Two Player processes play; the in-process player lists the match, watches it (board
 // replay, live dots), leaves while it goes on, watches again and sees the winner.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job 22: the Sport scene, opened from the menu through the loading overlay.
+// The Sport scene, opened from the menu through the loading overlay.
 using System;
 using System.IO;
 using System.Linq;

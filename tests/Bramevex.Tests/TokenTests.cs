@@ -1,4 +1,4 @@
-// Tokens and bets (DESIGN jobs 17-21): balance and commission, token history, buy and sell
+// Tokens and bets: balance and commission, token history, buy and sell
 // requests, the shop link, a bet on a match in progress and the received bets.
 using System;
 using System.Collections.Generic;
