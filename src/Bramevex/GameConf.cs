@@ -36,7 +36,7 @@ namespace Bramevex
 		}
 
         /// <summary>
-        /// Setup for the game whose id is set below. GetD3 exports the public properties as named
+        /// Setup for the game whose id is set below. GetNamedParams exports the public properties as named
         /// parameters.
         /// </summary>
         public class GameFaritany : GameConf, IGameConf
@@ -44,7 +44,7 @@ namespace Bramevex
             public GameFaritany()
             {
                 // This fixed game id tells the server which game the setup belongs to.
-                this.jeu = "JEU000002";
+                this.jeu = Conf.GameName.GAME_FTN;
             }
 
             [Property("Points gagnants", PropertyType.MIN_MAX, true, PropertyMap.MULTIPLE, ContentType.IntegerNumber, 1, 10, 50)]
@@ -57,7 +57,7 @@ namespace Bramevex
             [Property("Taille de la grille", PropertyType.RADIO, true, PropertyMap.SINGLE, ContentType.Custom, data: new object[] { "15x15", "25x25", "30x30" })]
             public string surface { get; set; }
 
-            public XDictionary<string, object> GetD3()
+            public XDictionary<string, object> GetNamedParams()
             {
                 // The concrete type is passed so that the properties of this subclass are included
                 // too.
@@ -73,7 +73,7 @@ namespace Bramevex
         {
             public GameJDP()
             {
-                this.jeu = "JEU000001";
+                this.jeu = Conf.GameName.GAME_JDP;
             }
 
             /// <summary>
@@ -93,7 +93,7 @@ namespace Bramevex
             [Property("Taille de la grille", PropertyType.RADIO, true, PropertyMap.SINGLE, ContentType.Custom, data: new object[] { "5x5", "20x20", "30x30", "35x35"})]
             public string surface { get; set; }
 
-            public XDictionary<string, object> GetD3()
+            public XDictionary<string, object> GetNamedParams()
             {
                 return XDictionary<string, object>.GetNamedParams<GameJDP>(this);
             }

@@ -67,15 +67,15 @@ namespace Bramevex.Tests
         [Fact]
         public void GetNamedParams_ListsGameJdpPropertiesInOrderWithValues()
         {
-            XDictionary<string, object> d3 = new GameJDP { surface = "30x30", mise = 4 }.GetD3();
-            Assert.Equal(new[] { "pointavance", "pointgagnant", "surface", "jeu", "mise", "temps" }, d3._Keys);
-            Assert.Equal(6, d3.Count);
-            Assert.Equal(new object[] { 0, 0, "30x30", "JEU000001", 4.0, 0 }, d3._Keys.Select(k => d3[k]));
+            XDictionary<string, object> namedParams = new GameJDP { surface = "30x30", mise = 4 }.GetNamedParams();
+            Assert.Equal(new[] { "pointavance", "pointgagnant", "surface", "jeu", "mise", "temps" }, namedParams._Keys);
+            Assert.Equal(6, namedParams.Count);
+            Assert.Equal(new object[] { 0, 0, "30x30", "JEU000001", 4.0, 0 }, namedParams._Keys.Select(k => namedParams[k]));
 
-            d3["surface"] = "5x5";
-            Assert.Equal(6, d3.Count);
-            Assert.Equal("surface", d3._Keys[2]);
-            Assert.Equal("5x5", d3["surface"]);
+            namedParams["surface"] = "5x5";
+            Assert.Equal(6, namedParams.Count);
+            Assert.Equal("surface", namedParams._Keys[2]);
+            Assert.Equal("5x5", namedParams["surface"]);
         }
 
         [Fact]

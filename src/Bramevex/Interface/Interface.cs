@@ -12,6 +12,6 @@ namespace Bramevex.Interface
         /// <summary>
         /// The setup's public properties, name to value, in declaration order.
         /// </summary>
-        XDictionary<string, object> GetD3();
+        XDictionary<string, object> GetNamedParams();
     }
 }

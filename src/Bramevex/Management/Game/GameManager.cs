@@ -240,10 +240,10 @@ namespace Bramevex.Management.Game
         {
             switch (game)
             {
-                case "JEU000001":
+                case Conf.GameName.GAME_JDP:
                     return GameType.JEU_DE_POINT;
 
-                case "JEU000002":
+                case Conf.GameName.GAME_FTN:
                     return GameType.FARITANY;
 
                 // An unknown game id is logged and falls back to JEU_DE_POINT, so callers always

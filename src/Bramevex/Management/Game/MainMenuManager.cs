@@ -1021,14 +1021,14 @@ namespace Bramevex.Management.Game
             // One reusable row per property of the selected game's setup that has a Property
             // attribute; the rows left over are hidden.
             Interface.IGameConf conf = CreateGameManager.GAME_TYPE == GameType.JEU_DE_POINT ? new GameJDP() : (Interface.IGameConf)new GameFaritany();
-            XDictionary<string, object> d3 = conf.GetD3();
+            XDictionary<string, object> namedParams = conf.GetNamedParams();
             UIProperty[] rows = panelCreateJDP.GetComponentsInChildren<UIProperty>(true);
             int n = 0;
-            foreach (string key in d3._Keys)
+            foreach (string key in namedParams._Keys)
             {
                 var attribute = (Util.PropertyAttribute)System.Attribute.GetCustomAttribute(conf.GetType().GetProperty(key), typeof(Util.PropertyAttribute));
                 if (attribute != null)
-                    rows[n++].Initialize(key, attribute, d3[key]);
+                    rows[n++].Initialize(key, attribute, namedParams[key]);
             }
             while (n < rows.Length)
                 rows[n++].UnSelect();

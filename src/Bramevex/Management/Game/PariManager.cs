@@ -136,7 +136,7 @@ namespace Bramevex.Management.Game
 			Logger.Log("Pari " + friend);
 			// Match and chosen players come from Room.selectedMatch, which must be set before
 			// sending.
-			var webUtil = new WebUtil(this, "PariMatch?action=configurer" + "&mise1=" + myBet + "&mise2=" + hisBet + "&idMatch=" + Room.selectedMatch.id + "&jeu=JEU000001" + "&idJoueur2=" + friend + "&idJoueurChoisi1=" + Room.selectedMatch.idjoueur1 + "&idJoueurChoisi2=" + Room.selectedMatch.idjoueur2, true);
+			var webUtil = new WebUtil(this, "PariMatch?action=configurer" + "&mise1=" + myBet + "&mise2=" + hisBet + "&idMatch=" + Room.selectedMatch.id + "&jeu=" + Conf.GameName.GAME_JDP + "&idJoueur2=" + friend + "&idJoueurChoisi1=" + Room.selectedMatch.idjoueur1 + "&idJoueurChoisi2=" + Room.selectedMatch.idjoueur2, true);
 			print(webUtil.URL);
 			yield return webUtil.coroutine;
 			print(webUtil.result.ToString());
