@@ -40,10 +40,10 @@ namespace Bramevex.Core
             this.pari = pari;
             // Shows player one, the win amount from both stakes and the bets' commission, the game
             // name, and the bet id in the time field.
-            LOadInterface(pari.pseudoj1, CalculUtil.getWinAmount(pari.mise1, pari.mise2, Conf.IAPPpari).ToString() , getGameNameById(pari.idjeu), pari.id);
+            LoadInterface(pari.pseudoj1, CalculUtil.getWinAmount(pari.mise1, pari.mise2, Conf.IAPPpari).ToString() , getGameNameById(pari.idjeu), pari.id);
         }
 
-        internal void LOadInterface(string joueur, string misee, string game , string temps)
+        internal void LoadInterface(string joueur, string misee, string game , string temps)
         {
             player.text = joueur;
             mise.text = misee;

@@ -21,7 +21,7 @@ namespace Bramevex.UI
         public void Init(DefiInfo defi)
         {
             this.defi = defi;
-            LOadInterface(defi.pseudo1, defi.misemax.ToString(), this.getGameNameById(defi.idjeu), defi.id);
+            LoadInterface(defi.pseudo1, defi.misemax.ToString(), this.getGameNameById(defi.idjeu), defi.id);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Bramevex.UI
             this.match = match;
             // Rich-text color tag tints only " vs ". The amount shown is the computed win from
             // both stakes, not either stake alone.
-            LOadInterface(match.pseudoj1 + "<color=#00f> vs </color>" + match.pseudoj2, CalculUtil.getWinAmount(match.mise1, match.mise2, Conf.commission).ToString(), this.getGameNameById(match.idjeu), match.id);
+            LoadInterface(match.pseudoj1 + "<color=#00f> vs </color>" + match.pseudoj2, CalculUtil.getWinAmount(match.mise1, match.mise2, Conf.commission).ToString(), this.getGameNameById(match.idjeu), match.id);
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Bramevex.UI
         public void LoadDefiInfo(DefiInfo defi)
         {
             this.defi = defi;
-            LOadInterface(defi.pseudo1, defi.misemax.ToString(), this.getGameNameById(defi.idjeu), defi.id);
+            LoadInterface(defi.pseudo1, defi.misemax.ToString(), this.getGameNameById(defi.idjeu), defi.id);
         }
     }
 }

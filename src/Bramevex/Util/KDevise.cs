@@ -11,7 +11,7 @@ namespace Bramevex.Util
         }
 		
 		internal static string DEVISE_ARIARY = "MON000001";
-		internal static string DEVISe_USD = "MON000002";
+		internal static string DEVISE_USD = "MON000002";
 		internal static string DEVISE_EURO = "MON000003";
     }
 }

@@ -53,13 +53,13 @@ namespace Bramevex.UI.Window
         public void Initialize()
         {
             this.toggleHelp.onValueChanged.RemoveAllListeners();
-            this.toggleHelp.onValueChanged.AddListener(OnToggleCHange);
+            this.toggleHelp.onValueChanged.AddListener(OnToggleChange);
             ActivateToLobbyButton(false);
             help_android.SetActive(true);
             help_standalone.SetActive(false);
         }
 
-        void OnToggleCHange(bool isOn)
+        void OnToggleChange(bool isOn)
         {
             // Stored as 1 or 0; ActivateHelp reads it back with a default of 0.
             PlayerPrefs.SetInt("setting.helpLobby", isOn ? 1 : 0);
