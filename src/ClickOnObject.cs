@@ -9,7 +9,7 @@ public class ClickOnObject : MonoBehaviour, IPointerUpHandler, IPointerClickHand
 {
     public Color[] randomColors;
     bool BlockedByUI;
-    int i;
+    int colorIndex;
     public void OnPointerClick(PointerEventData eventData)
     {
         print("click");
@@ -26,14 +26,14 @@ public class ClickOnObject : MonoBehaviour, IPointerUpHandler, IPointerClickHand
     }
     void ChangeColor(Transform obj)
     {
-        // randomColors must not be empty. i wraps to 0 after the last entry, so with 3 colours the
+        // randomColors must not be empty. colorIndex wraps to 0 after the last entry, so with 3 colours the
         // order is 0, 1, 2, 0.
-        GetComponent<SpriteRenderer>().color = randomColors[i];
-        i++;
+        GetComponent<SpriteRenderer>().color = randomColors[colorIndex];
+        colorIndex++;
 
-        if (i >= randomColors.Length)
+        if (colorIndex >= randomColors.Length)
         {
-            i = 0;
+            colorIndex = 0;
         }
     }
 }

@@ -6,7 +6,7 @@ using Bramevex.Management.Net;
 public class KProfiler : MonoBehaviour
 {
     private float deltaTime;
-    private float t;
+    private float sinceRefresh;
 
     public float refreshRate = 1.0f;
 
@@ -17,8 +17,8 @@ public class KProfiler : MonoBehaviour
 
 	void Update()
     {
-        // t uses scaled time, so the label does not refresh while timeScale is 0.
-        t += Time.deltaTime;
+        // sinceRefresh uses scaled time, so the label does not refresh while timeScale is 0.
+        sinceRefresh += Time.deltaTime;
         // Moving average: each frame closes 10% of the gap, e.g. average 0.020 and frame 0.030
         // give 0.021.
         deltaTime += (Time.unscaledDeltaTime - deltaTime) * 0.1f;
@@ -28,15 +28,13 @@ public class KProfiler : MonoBehaviour
 
     void OnCheckFPS()
     {
-        float msec = deltaTime * 1000.0f;
         float fpsT = 1.0f / deltaTime;
 
-        if (t >= refreshRate)
+        if (sinceRefresh >= refreshRate)
         {
             // "0." rounds to whole frames, e.g. 59.6 shows as "60 fps".
-            string text = string.Format("{0:0.} fps", fpsT);
-            fps.text = text;
-            t = 0;
+            fps.text = string.Format("{0:0.} fps", fpsT);
+            sinceRefresh = 0;
         }
     }
 }

@@ -39,9 +39,7 @@ public sealed class Logger : MonoBehaviour
     {
         get
         {
-            string _path = Path.GetTempPath() + fileName;
-
-            return _path;
+            return Path.GetTempPath() + fileName;
         }
     }
 

@@ -14,16 +14,16 @@ public class UIAlpha : MonoBehaviour
     private void OnEnable()
     {
         // targetAlpha is on a 0 to 255 scale: 255 gives full opacity and 127.5 gives 0.5.
-        Scale(this,0, targetAlpha/255, time);
+        Fade(this,0, targetAlpha/255, time);
         
     }
 
-    public static void Scale(MonoBehaviour t, float from, float to, float time)
+    public static void Fade(MonoBehaviour t, float from, float to, float time)
     {
-        t.StartCoroutine(IScaleFromTo(t.GetComponent<Image>(), from, to, time));
+        t.StartCoroutine(IFadeFromTo(t.GetComponent<Image>(), from, to, time));
     }
 
-    static IEnumerator IScaleFromTo(Image t,float from, float to, float time)
+    static IEnumerator IFadeFromTo(Image t,float from, float to, float time)
     {
         Color A = t.color;
         Color B = t.color;

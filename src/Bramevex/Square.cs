@@ -92,11 +92,11 @@ namespace Bramevex
         /// <returns></returns>
         public bool canPlaceDot()
         {
-            bool session = BindingManager.Instance.game.IsMyTurn; //order of this events are important dont change it
-            bool room = bc.CanPlaceDot; // mouse service checker
-            bool user = DataStore.mySelf.mode == Joueur.Mode.PLAYER; // check if player or not
-            Logger.Log(session + " , " + room + " , " + DataStore.mySelf.mode);
-            if (session && room && user)
+            bool isMyTurn = BindingManager.Instance.game.IsMyTurn; //order of this events are important dont change it
+            bool notDragging = bc.CanPlaceDot; // mouse service checker
+            bool isPlayer = DataStore.mySelf.mode == Joueur.Mode.PLAYER; // check if player or not
+            Logger.Log(isMyTurn + " , " + notDragging + " , " + DataStore.mySelf.mode);
+            if (isMyTurn && notDragging && isPlayer)
                 return true;
             else
                 return false;

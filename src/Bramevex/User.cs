@@ -29,7 +29,7 @@ namespace Bramevex
             try
             {
 
-                var objresp = baseRoute.objectAction(query);
+                baseRoute.objectAction(query);
 
                 utilisateur = JsonUtility.FromJson<Joueur>(baseRoute.response);
 
@@ -56,7 +56,7 @@ namespace Bramevex
             try
             {
 
-                var objresp = baseRoute.objectAction(query);
+                baseRoute.objectAction(query);
                   
 
             }

@@ -23,20 +23,20 @@ namespace Bramevex.UI
                 {
                     print("SUPPRIMER");
                     PlayerPrefs.DeleteKey(mailText.text);
-                    string t = PlayerPrefs.GetString("players");
+                    string players = PlayerPrefs.GetString("players");
                     // For example, "a@x;b@x;" minus "a@x;" leaves "b@x;" ("ba@x;" stays whole).
-                    t = (";" + t).Replace(";" + mailText.text + ";", ";").Substring(1);
+                    players = (";" + players).Replace(";" + mailText.text + ";", ";").Substring(1);
 
-                    PlayerPrefs.SetString("players", t);
+                    PlayerPrefs.SetString("players", players);
                 }
                 // The list is rebuilt even when the key was not found.
                 FindObjectOfType<SettingManager>().FillPlayerSetting();
             });
         }
 
-        public void Init(string player)
+        public void Init(string mail)
         {
-            mailText.text = player;
+            mailText.text = mail;
         }
     }
 

@@ -64,7 +64,7 @@ namespace Bramevex.UI
                 // its panel shown. Later clicks touch only lastTarget and this tab.
                 if (parent.linear)
                 {
-                    Onglet noSubTab = null;
+                    Onglet selected = null;
                     foreach (Onglet w in refs)
                     {
                         if (w.panel)
@@ -76,13 +76,13 @@ namespace Bramevex.UI
 
                         if (w == this)
                         {
-                            noSubTab = this;
+                            selected = this;
                             methode(this);
                         }
                     }
-                    // refs holds this tab, so noSubTab is set by the loop above.
-                    if (noSubTab.panel)
-                        noSubTab.panel.SetActive(true);
+                    // refs holds this tab, so selected is set by the loop above.
+                    if (selected.panel)
+                        selected.panel.SetActive(true);
 
                     parent.lastTarget = this;
                     parent.linear = false;

@@ -122,11 +122,11 @@ namespace Bramevex.UI
 
                     // Needs at least Values.Length radio buttons; each closure captures its own
                     // btn because the variable is declared inside the loop.
-                    for (int output = 0; output < property.Values.Length; output++)
+                    for (int i = 0; i < property.Values.Length; i++)
                     {
-                        Button btn = this.radioButtons[output];
+                        Button btn = this.radioButtons[i];
                         btn.SetActive(true);
-                        btn.GetComponentInChildren<Text>().text = property.Values[output].ToString();
+                        btn.GetComponentInChildren<Text>().text = property.Values[i].ToString();
                         
                         btn.onClick.AddListener(delegate () {
                             this.OnRadioButton(btn);
@@ -250,7 +250,7 @@ namespace Bramevex.UI
         /// </summary>
         [Serializable]
         public class InputRanged {
-            private UIProperty pp;
+            private UIProperty owner;
             public GameObject main;
             public Button Increase;
             public Button Decrease;
@@ -258,8 +258,8 @@ namespace Bramevex.UI
             public int Value { get; set; }
             private int step, min, max;
 
-            public void InitializeMinMax(UIProperty _pp, int _step, int _min, int _max, int index = -1) {
-                this.pp = _pp;
+            public void InitializeMinMax(UIProperty _owner, int _step, int _min, int _max, int index = -1) {
+                this.owner = _owner;
                 this.step = _step;
                 this.min = _min;
                 this.max = _max;
@@ -269,13 +269,13 @@ namespace Bramevex.UI
                     this.Value -= this.step;
                     this.Value = Mathf.Clamp(this.Value, this.min, this.max);
                     Label.text = this.Value.ToString();
-                    switch (this.pp.property.Map)
+                    switch (this.owner.property.Map)
                     {
                         case PropertyMap.SINGLE:
-                            this.pp.Value[0] = this.Value.ToString();
+                            this.owner.Value[0] = this.Value.ToString();
                             break;
                         case PropertyMap.MULTIPLE:
-                            this.pp.Value[index - 1] = this.Value.ToString();
+                            this.owner.Value[index - 1] = this.Value.ToString();
                             break;
                     }
                 });
@@ -283,13 +283,13 @@ namespace Bramevex.UI
                     this.Value += this.step;
                     this.Value = Mathf.Clamp(this.Value, this.min, this.max);
                     Label.text = this.Value.ToString();
-                    switch (this.pp.property.Map)
+                    switch (this.owner.property.Map)
                     {
                         case PropertyMap.SINGLE:
-                            this.pp.Value[0] = this.Value.ToString();
+                            this.owner.Value[0] = this.Value.ToString();
                             break;
                         case PropertyMap.MULTIPLE:
-                            this.pp.Value[index - 1] = this.Value.ToString();
+                            this.owner.Value[index - 1] = this.Value.ToString();
                             break;
                     }
                 });

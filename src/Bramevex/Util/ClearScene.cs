@@ -10,10 +10,10 @@ namespace Bramevex.Util
         {
             // DestroyImmediate removes only the BindingManager components, not their GameObjects,
             // and does so before later Start calls in this frame.
-            BindingManager[] gobs = FindObjectsOfType<BindingManager>();
-            for (int i = 0; i < gobs.Length; i++)
+            BindingManager[] bindingManagers = FindObjectsOfType<BindingManager>();
+            for (int i = 0; i < bindingManagers.Length; i++)
             {
-                DestroyImmediate(gobs[i]);
+                DestroyImmediate(bindingManagers[i]);
             }
         }
     }

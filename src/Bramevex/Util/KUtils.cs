@@ -145,8 +145,7 @@ namespace Bramevex.Util
                 Texture2D tex = new Texture2D(4, 4, TextureFormat.ETC2_RGBA8, false);
                 tex.LoadImage(bytes);
 
-                Sprite sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(.5f, .5f));
-                return sprite;
+                return Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(.5f, .5f));
             }
             // null means not cached, which tells _setWebImage to download.
             return null;
