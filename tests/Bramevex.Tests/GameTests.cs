@@ -271,14 +271,14 @@ namespace Bramevex.Tests
         {
             using var c = new Client(Server, null);
             var game = new GameObject("game").AddComponent<JDPGameManager>();
-            Assert.Equal(-1, game.HaveWinner);
+            Assert.Equal(-1, game.WinnerIndex);
             game.scores = new System.Collections.Generic.List<int> { 0, 1 };
-            Assert.Equal(1, game.HaveWinner);
+            Assert.Equal(1, game.WinnerIndex);
             game.scores = new System.Collections.Generic.List<int> { 3, 2 };
-            Assert.Equal(0, game.HaveWinner);
+            Assert.Equal(0, game.WinnerIndex);
 
-            Assert.Equal(new[] { new Vector2(10, 2), new Vector2(13, 25) }, game.PicLine("[[10,2],[13,25]]"));
-            Assert.ThrowsAny<System.Exception>(() => game.PicLine("10,2;13,25"));
+            Assert.Equal(new[] { new Vector2(10, 2), new Vector2(13, 25) }, game.ParseLine("[[10,2],[13,25]]"));
+            Assert.ThrowsAny<System.Exception>(() => game.ParseLine("10,2;13,25"));
         }
     }
 }

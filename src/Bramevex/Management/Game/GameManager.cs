@@ -263,7 +263,7 @@ namespace Bramevex.Management.Game
         /// Index of the first player whose score reaches winnerPoint, or -1 when nobody has; index
         /// 0 comes first on a tie.
         /// </summary>
-        internal int HaveWinner
+        internal int WinnerIndex
         {
             get
             {

@@ -27,38 +27,38 @@ namespace Bramevex.Management.Game
         public override void OnServerResponse(WSObject data, string key)
         {
             base.OnServerResponse(data, key);
-            bool _win = false;
+            bool isMine = false;
             switch (key)
             {
                 case "firstturn":
                     // Only the local player's id decides the turn; any other value means the
                     // opponent moves first.
-                    _win = data.message.Equals(DataStore.mySelf.id);
-                    turn_of = _win ? DataStore.mySelf.id : string.Empty;
+                    isMine = data.message.Equals(DataStore.mySelf.id);
+                    turn_of = isMine ? DataStore.mySelf.id : string.Empty;
                     ui.waitFor(IsMyTurn ? DataStore.mySelf.pseudo : DataStore.isHost ? DataStore.Lobby.pseudo2 : DataStore.Lobby.pseudo1);
                     break;
                 case "end":
-                    _win = data["winner"].Equals(DataStore.mySelf.id);
+                    isMine = data["winner"].Equals(DataStore.mySelf.id);
                     // Slot 0 is always the local player and slot 1 the opponent, matching the dot
                     // ownership used on the board.
-                    ui.setWinner(_win ? 0 : 1, string.Empty);
+                    ui.setWinner(isMine ? 0 : 1, string.Empty);
                     Vector2 p0 = new Vector2(int.Parse(data["x0"]), int.Parse(data["y0"]));
                     Vector2 p1 = new Vector2(int.Parse(data["x1"]), int.Parse(data["y1"]));
-                    BoardManager.Instance.placeLineOnBoard(_win ? 0 : 1, p0, p1);
+                    BoardManager.Instance.placeLineOnBoard(isMine ? 0 : 1, p0, p1);
                     SwitchTimerToEndGame();
                     // isEnding is set after SwitchTimerToEndGame so Update stops counting the lag
                     // timer.
                     isEnding = true;
                     break;
                 case "giveup.end":
-                    _win = data["winner"].Equals(DataStore.mySelf.id);
-                    ui.setWinner(_win ? 0 : 1, string.Empty);
+                    isMine = data["winner"].Equals(DataStore.mySelf.id);
+                    ui.setWinner(isMine ? 0 : 1, string.Empty);
                     SwitchTimerToEndGame();
                     isEnding = true;
                     break;
                 case "timer.end":
-                    _win = data["winner"].Equals(DataStore.mySelf.id);
-                    ui.setWinner(_win ? 0 : 1, string.Empty);
+                    isMine = data["winner"].Equals(DataStore.mySelf.id);
+                    ui.setWinner(isMine ? 0 : 1, string.Empty);
                     SwitchTimerToEndGame();
                     isEnding = true;
                     break;
@@ -67,13 +67,11 @@ namespace Bramevex.Management.Game
                     // timeout.
                     timeOut = 0;
                     isPlaying = true;
-                    WSMessage[] m = data.GetMessages();
-                    string _time = KUtils.getValueMessage(m, "timer");
-                    ui.formatTime(int.Parse(_time));
+                    ui.formatTime(int.Parse(KUtils.getValueMessage(data.GetMessages(), "timer")));
                     //Determine who have win by point
-                    if (HaveWinner != -1)
+                    if (WinnerIndex != -1)
                     {
-                        ui.setWinner(HaveWinner, string.Empty);
+                        ui.setWinner(WinnerIndex, string.Empty);
                     }
                     break;
                 case "dotPlaced":
@@ -86,8 +84,8 @@ namespace Bramevex.Management.Game
                     {
                         return;
                     }
-                    Vector2 v2 = new Vector2(int.Parse(p.x), int.Parse(p.y));
-                    BoardManager.Instance.placeDotOnBoard(p.owner == DataStore.mySelf.id ? 0 : 1, v2);
+                    Vector2 cell = new Vector2(int.Parse(p.x), int.Parse(p.y));
+                    BoardManager.Instance.placeDotOnBoard(p.owner == DataStore.mySelf.id ? 0 : 1, cell);
                     break;
                 case "par":
                     ui.setPar();
@@ -109,14 +107,14 @@ namespace Bramevex.Management.Game
                     {
                         return;
                     }
-                    Vector2 v2 = new Vector2(int.Parse(p.x), int.Parse(p.y));
+                    Vector2 cell = new Vector2(int.Parse(p.x), int.Parse(p.y));
                     // Spectators see players by lobby seat: player one is slot 0, whoever the
                     // spectator is.
-                    BoardManager.Instance.placeDotOnBoard(p.owner == DataStore.Lobby.idjoueur1 ? 0 : 1, v2);
+                    BoardManager.Instance.placeDotOnBoard(p.owner == DataStore.Lobby.idjoueur1 ? 0 : 1, cell);
                     break;
                 case "winner":
                     ui.setWinner(-1, data["WINNER_NAME"]);
-                    List<Vector2> points = PicLine(data["points"]);
+                    List<Vector2> points = ParseLine(data["points"]);
                     Logger.Log("NEED TO REFACT THIS LINE ABOVE");
                     // Always drawn with slot 0's colour whichever player won.
                     BoardManager.Instance.placeLineOnBoard(0, points[0], points[1]);
@@ -126,9 +124,9 @@ namespace Bramevex.Management.Game
                     print("Points: " + data["points"]);
                     // Replays the dots already on the board so a spectator joining mid-match sees
                     // the current state.
-                    DotStory[] dts = JsonHelper.ToArray<DotStory>(data["points"]);
-                    Logger.Log("nombre de point déjà en place: " + dts.Length);
-                    foreach (DotStory dot in dts)
+                    DotStory[] dots = JsonHelper.ToArray<DotStory>(data["points"]);
+                    Logger.Log("nombre de point déjà en place: " + dots.Length);
+                    foreach (DotStory dot in dots)
                     {
                         BoardManager.Instance.placeDotOnBoard(dot.k == DataStore.Lobby.idjoueur1 ? 0 : 1, dot.Pos);
                     }
@@ -143,15 +141,15 @@ namespace Bramevex.Management.Game
         /// Parses "[[x0,y0],[x1,y1]]" into two points; "[[1,2],[3,4]]" gives (1,2) and (3,4). Any
         /// other format throws.
         /// </summary>
-        internal List<Vector2> PicLine(string dots)
+        internal List<Vector2> ParseLine(string dots)
         {
             List<Vector2> points = new List<Vector2>();
-            string[] d = dots.Replace("[[", string.Empty).Replace("]]", string.Empty).Replace("],[", "|").Split('|');
+            string[] pairs = dots.Replace("[[", string.Empty).Replace("]]", string.Empty).Replace("],[", "|").Split('|');
 
-            string[] x = d[0].Split(',');
-            string[] y = d[1].Split(',');
-            Vector2 p0 = new Vector2(int.Parse(x[0]), int.Parse(x[1]));
-            Vector2 p1 = new Vector2(int.Parse(y[0]), int.Parse(y[1]));
+            string[] first = pairs[0].Split(',');
+            string[] second = pairs[1].Split(',');
+            Vector2 p0 = new Vector2(int.Parse(first[0]), int.Parse(first[1]));
+            Vector2 p1 = new Vector2(int.Parse(second[0]), int.Parse(second[1]));
 
             points.Add(p0);
             points.Add(p1);

@@ -166,8 +166,7 @@ namespace Bramevex.Management.Game
 			Vector2 pos = (Vector2)bc.Camera.transform.position + direction * dragAmount;
 			while (t < .2f)
 			{
-				Vector2 np = Vector2.Lerp(bc.Camera.transform.position, pos, t);
-				bc.SetPosition(np);
+				bc.SetPosition(Vector2.Lerp(bc.Camera.transform.position, pos, t));
 				yield return new WaitForEndOfFrame();
 				t += Time.deltaTime;
 			}
