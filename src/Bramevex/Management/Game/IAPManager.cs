@@ -26,7 +26,7 @@ namespace Bramevex.Management.Game
             Reset();
             //bind
             btnIncreaseCoin.onClick.AddListener(onIncreaseCoin);
-            btnIncreaseAr.onClick.AddListener(onIncreadeAr);
+            btnIncreaseAr.onClick.AddListener(onIncreaseAr);
             btnDecreaseCoin.onClick.AddListener(onDecreaseCoin);
             btnDecreaseAr.onClick.AddListener(onDecreaseAr);
             btnPurchase.onClick.AddListener(onBuy);
@@ -49,7 +49,7 @@ namespace Bramevex.Management.Game
             setPositivAmount();
             updateUIElements();
         }
-        void onIncreadeAr()
+        void onIncreaseAr()
         {
             myAmount += 2.5;
             updateUIElements();
@@ -63,11 +63,11 @@ namespace Bramevex.Management.Game
         }
         void onBuy()
         {
-            StartCoroutine(IEBuyCOin());
+            StartCoroutine(IEBuyCoin());
         }
         void onSell()
         {
-            StartCoroutine(IESellCOin());
+            StartCoroutine(IESellCoin());
         }
 
         double getAr()
@@ -89,7 +89,7 @@ namespace Bramevex.Management.Game
             labelCoin.text = myAmount + string.Empty;
             labelAr.text = getAr() + " Ar";
         }
-        IEnumerator IEBuyCOin()
+        IEnumerator IEBuyCoin()
         {
             error.SetActive(false);
             // The password is URL-escaped; amount and price go into the query as the default
@@ -97,17 +97,17 @@ namespace Bramevex.Management.Game
             WebUtil w = new WebUtil(this, "Jeton?action=acheter&devise=" + KDevise.DEVISE_ARIARY + "&montant=" + getAr() + "&qtejeton=" + myAmount + "&pwd=" + System.Uri.EscapeDataString(textPassword.text), true);
             yield return w.coroutine;
             print(w.result.ToString());
-            getMessage(w.result.ToString());
+            showMessage(w.result.ToString());
         }
-        IEnumerator IESellCOin()
+        IEnumerator IESellCoin()
         {
             error.SetActive(false);
             WebUtil w = new WebUtil(this, "Jeton?action=vendre&devise=" + KDevise.DEVISE_ARIARY + "&montant=" + getAr() + "&qtejeton=" + myAmount + "&pwd=" + System.Uri.EscapeDataString(textPassword.text), true);
             yield return w.coroutine;
             print(w.result.ToString());
-            getMessage(w.result.ToString());
+            showMessage(w.result.ToString());
         }
-        void getMessage(string retour)
+        void showMessage(string retour)
         {
             // Expects a status entry first ("error" or "success") and, on error, the message
             // second.

@@ -102,11 +102,9 @@ namespace Bramevex.Management.Game
         public void OnBirthDayEndEdit(string text)
         {
             DateTime day;
-            bool parse = DateTime.TryParseExact(text, "d/M/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out day);
-            if (parse)
+            if (DateTime.TryParseExact(text, "d/M/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out day))
             {
-                string format = string.Format(CultureInfo.InvariantCulture, "{0:d/MM/yyyy}", day);
-                regBirthDay.text = format;
+                regBirthDay.text = string.Format(CultureInfo.InvariantCulture, "{0:d/MM/yyyy}", day);
             }
             else
             {
@@ -139,9 +137,8 @@ namespace Bramevex.Management.Game
             regMdp.text = string.Empty;
             regMdp2.text = string.Empty;
             regEmail.text = string.Empty;
-            var f = System.Globalization.CultureInfo.InvariantCulture;
             DateTime d = DateTime.Today.AddYears(-22);
-            regBirthDay.text = d.ToString("dd/M/yyyy", f);
+            regBirthDay.text = d.ToString("dd/M/yyyy", CultureInfo.InvariantCulture);
             acceptCondition.isOn = false;
         }
 
@@ -223,26 +220,26 @@ namespace Bramevex.Management.Game
 
         private IEnumerator Signup()
         {
-            int vf = ValidateForm();
-            if (vf == 1)
+            int formError = ValidateForm();
+            if (formError == 1)
             {
                 UIMessageBox.OnMessageBox("Erreur", "Veuillez remplir les champs vides (en rose).", UIMessageBox.MessageType.YES);
                 yield break;
             }
 
-            if (vf == 2)
+            if (formError == 2)
             {
                 UIMessageBox.OnMessageBox("Erreur", "La vérification du mot de passe n'est pas valide.", UIMessageBox.MessageType.YES);
                 yield break;
             }
 
-            if (vf == 3)
+            if (formError == 3)
             {
                 UIMessageBox.OnMessageBox("Erreur", "Veuillez accepter les conditions et politique d'utilisation pour pouvoir continuer.", UIMessageBox.MessageType.YES);
                 yield break;
             }
 
-            if (vf == 4)
+            if (formError == 4)
             {
                 UIMessageBox.OnMessageBox("Erreur", "Vous devez au moins ajouter un numéro de téléphone.", UIMessageBox.MessageType.YES);
                 yield break;
@@ -307,13 +304,12 @@ namespace Bramevex.Management.Game
             yield return null;
         }
 
-        protected IEnumerator getJetonArriary()
+        protected IEnumerator getJetonAriary()
         {
             WebUtil web = new WebUtil(this, "Jeton?action=prix", true);
             yield return web.coroutine;
             double ar = 0;
-            var result = double.TryParse(web.result.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out ar);
-            if (!result)
+            if (!double.TryParse(web.result.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out ar))
             {
                 UIMessageBox.OnMessageBox("Erreur de réseau", "Veuillez vérifier votre connexion puis redémarrer l'application.", UIMessageBox.MessageType.YES, delegate
                 {
@@ -402,7 +398,7 @@ namespace Bramevex.Management.Game
                 WSManager.Instance.StartCoroutine(WSManager.Instance.ListenWebSocket());
                 Dispatcher.Instance.DispatchData("server.connected");
                 Dispatcher.Instance.DispatchData("setting.coin");
-                yield return getJetonArriary();
+                yield return getJetonAriary();
                 yield return checkVersion();
                 yield return _checkMaintenance();
                 MainMenuManager.Instance.Back();
@@ -457,9 +453,9 @@ namespace Bramevex.Management.Game
 
         protected void getCommission()
         {
-            WSObject o = new WSObject();
-            o.type = "lobby.IAPP";
-            WSManager.Instance.sendData(o);
+            WSObject data = new WSObject();
+            data.type = "lobby.IAPP";
+            WSManager.Instance.sendData(data);
         }
     }
 }

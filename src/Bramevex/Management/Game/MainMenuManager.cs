@@ -256,30 +256,30 @@ namespace Bramevex.Management.Game
                 case "IAPP":
                     // Only the first entry's value is used as the commission, of matches and of
                     // bets. The server writes it with a dot, whatever the device's culture.
-                    var dd = JsonHelper.ToArray<WSMessage>((string)data.message);
-                    if (dd.Length > 0)
+                    var messages = JsonHelper.ToArray<WSMessage>(data.message);
+                    if (messages.Length > 0)
                     {
-                        Conf.commission = Conf.IAPPpari = double.Parse(dd[0].value, System.Globalization.CultureInfo.InvariantCulture);
+                        Conf.commission = Conf.IAPPpari = double.Parse(messages[0].value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     break;
                 case "attemptReady":
                     // The message is split on '|'. Index 1 is the opponent id and index 2 the
                     // lobby id, so fewer than three parts throws.
-                    string[] tab = ((string)data.message).Split('|');
+                    string[] parts = data.message.Split('|');
                     if (DataStore.Lobby == null)
                     {
                         Debug.LogWarning("DataStore.Lobby is NULL");
                         return;
                     }
                     DataStore.isGuestJoin = true;
-                    if (tab[2].Equals(DataStore.Lobby.id))
+                    if (parts[2].Equals(DataStore.Lobby.id))
                     {
                         DataStore.Lobby.pseudo2 = data.sendername;
                         // The second player's id is taken from whichever side of the message is
                         // not the local player.
                         DataStore.Lobby.idjoueur2 = DataStore.isHost == false ? data.idjoueursender : data.idjoueurreceiver;
                         Debug.Log("IDJ2: " + DataStore.Lobby.idjoueur2);
-                        DataStore.opponent.id = tab[1];
+                        DataStore.opponent.id = parts[1];
                         DataStore.LobbyJoined = true;
 
                         //refresh
@@ -299,7 +299,7 @@ namespace Bramevex.Management.Game
                 case "isready":
 
                     Debug.LogError("Usefull?");
-                    if((string)data.message == DataStore.mySelf.id)
+                    if(data.message == DataStore.mySelf.id)
                     {
                     }
                     else
@@ -335,7 +335,7 @@ namespace Bramevex.Management.Game
 
                     break;
                 case "mouvement":
-                    JetonManager.Instance.TreatData(JsonHelper.ToArray<MouvementJetonVue>((string)data.message));
+                    JetonManager.Instance.TreatData(JsonHelper.ToArray<MouvementJetonVue>(data.message));
 
                     break;
                 case "notification":
@@ -405,9 +405,7 @@ namespace Bramevex.Management.Game
 
                 case "logged":
                     Debug.LogWarning("LOGGED_IN:" + data.message);
-                    var ff = JsonUtility.FromJson<Joueur>((string)data.message);
-
-                    DataStore.mySelf = ff;
+                    DataStore.mySelf = JsonUtility.FromJson<Joueur>(data.message);
                     // Any logged-in player starts in player mode. Watching a match switches this
                     // to spectator mode.
                     DataStore.mySelf.mode = Joueur.Mode.PLAYER;
@@ -501,7 +499,7 @@ namespace Bramevex.Management.Game
                 case "CREATED":
                     emptyServerMessage.SetActive(false);
 
-                    DefiInfo m = JsonUtility.FromJson<DefiInfo>((string)data.message);
+                    DefiInfo m = JsonUtility.FromJson<DefiInfo>(data.message);
                     // Rooms already listed are skipped, which relies on DefiInfo.Equals to spot
                     // them.
                     foreach (DefiInfo element in DataStore.servers)
@@ -519,12 +517,12 @@ namespace Bramevex.Management.Game
                     break;
 
                 case "DELETED":
-                    string idDefi = (string)data.message;
+                    string idDefi = data.message;
                     // The list entry is found by its challenge id. DataStore.servers is then
                     // pruned by the same id, so the two stay in step.
-                    var gg = serversContainer.GetComponentsInChildren<Room>().FirstOrDefault(x => x.defi.id == idDefi);
-                    if (gg)
-                        Destroy(gg.gameObject);
+                    var row = serversContainer.GetComponentsInChildren<Room>().FirstOrDefault(x => x.defi.id == idDefi);
+                    if (row)
+                        Destroy(row.gameObject);
                     DataStore.servers.RemoveAll(x => x.id == idDefi);
                     if (DataStore.servers.Count == 0)
                     {

@@ -55,9 +55,9 @@ namespace Bramevex.Management.Game
 		// Use this for initialization
 		void Start()
 		{
-			sliderMise.onValueChanged.AddListener(onCHange);
+			sliderMise.onValueChanged.AddListener(onMyBetChange);
 			friendName.onEndEdit.AddListener(searchPlayer);
-			sliderMise2.onValueChanged.AddListener(onCHange2);
+			sliderMise2.onValueChanged.AddListener(onHisBetChange);
 			sendPariBtn.onClick.AddListener(sendPari);
 			pariBtn.onClick.AddListener(confPari);
 			accept.onClick.AddListener(accepter);
@@ -76,7 +76,7 @@ namespace Bramevex.Management.Game
 		
 		
 
-		void onCHange(float value)
+		void onMyBetChange(float value)
 		{
 			// The slider value is truncated to an int and rounded by ceil_n with step 10 before it
 			// is shown or sent.
@@ -88,7 +88,7 @@ namespace Bramevex.Management.Game
 			labelGain.text = amount + " jetons";
 		}
 
-		void onCHange2(float value)
+		void onHisBetChange(float value)
 		{
 			hisBet = CalculUtil.ceil_n((int)value, 10);
 			double amount = CalculUtil.getWinAmount(myBet, hisBet, Conf.IAPPpari);

@@ -75,9 +75,9 @@ namespace Bramevex.Management.Game
             foreach (string data in playerData)
 				if (data != string.Empty && data != null)
 				{
-					var instance = Instantiate(uieplayersetting, settingContainer);
-					instance.transform.localScale = Vector3.one;
-					instance.Init(data);
+					var row = Instantiate(uieplayersetting, settingContainer);
+					row.transform.localScale = Vector3.one;
+					row.Init(data);
 				}
 		}
 		
