@@ -16,7 +16,7 @@ namespace Bramevex.Management
 		public GameObject n_ico;
 
 		private const float refresh = 10f;
-		private float t = 0f;
+		private float elapsed = 0f;
 
         /// <summary>
         /// Get the NotificationManager's instance
@@ -51,11 +51,11 @@ namespace Bramevex.Management
 
         void Update()
         {
-            t += Time.deltaTime;
+            elapsed += Time.deltaTime;
             // The timer only wraps back to zero every 10 seconds; nothing else runs when it wraps.
-            if (t >= refresh)
+            if (elapsed >= refresh)
             {
-                t = 0f;
+                elapsed = 0f;
             }
         }
 

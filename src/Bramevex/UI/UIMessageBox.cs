@@ -76,9 +76,9 @@ namespace Bramevex.UI
         {
             // StartCoroutine needs an active object, so an inactive box is left as it is.
             if (gameObject.activeInHierarchy)
-                StartCoroutine(waitAnimDestroy(0.1f));
+                StartCoroutine(waitAnimHide(0.1f));
         }
-        private IEnumerator waitAnimDestroy(float time)
+        private IEnumerator waitAnimHide(float time)
         {
             UIScale scale = GetComponentInChildren<UIScale>();
             // Shrinks to zero over time seconds. The box is then hidden, not destroyed, so

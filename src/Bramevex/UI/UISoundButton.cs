@@ -21,16 +21,16 @@ namespace Bramevex.UI
         void Start()
         {
             this.button = base.GetComponent<Button>();
-            EventTrigger m_trigger = base.GetComponent<EventTrigger>();
+            EventTrigger trigger = base.GetComponent<EventTrigger>();
             // The sound entry is added to the object's EventTrigger, which is added if missing.
-            if (m_trigger == null)
+            if (trigger == null)
             {
-                m_trigger = this.button.gameObject.AddComponent<EventTrigger>();
+                trigger = this.button.gameObject.AddComponent<EventTrigger>();
             }
             EventTrigger.Entry entry = new EventTrigger.Entry();
             entry.eventID = EventTriggerType.PointerDown;
             entry.callback.AddListener((BaseEventData e) => { OnClick(); });
-            m_trigger.triggers.Add(entry);
+            trigger.triggers.Add(entry);
         }
 
         void OnClick()
